@@ -98,7 +98,7 @@ public class DonutBoxInteraction : InteractionBase, IStateObject
             {
                 Hashtable notif = new Hashtable();
                 notif.Add("itemName", "Inv_Laxative");
-                NotificationCenter.DefaultCenter.PostNotification(this, "OnDeActivateInventoryItem", notif);
+                NotificationCenter.DefaultCenter.PostNotification(this, "OnDeactivateInventoryItem", notif);
             }
         }
     }

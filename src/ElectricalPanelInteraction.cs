@@ -198,7 +198,7 @@ public class ElectricalPanelInteraction : InteractionBase, IStateObject
 
     public void ResetToPreviousState()
     {
-        m_IsBroken = false;
+        m_IsBroken = m_PreviousState.m_IsBroken;
         if (m_ExplosionAnimation != null)
         {
             m_ExplosionAnimation.SetActive(false);

@@ -62,6 +62,7 @@ public class InAppPurchase : MonoBehaviour {
 		if (state == UnibillState.SUCCESS)
 		{
 			m_Initiliazed = true;
+			m_Items = Unibiller.AllPurchasableItems;
 		}
 	}
 		
