@@ -1,0 +1,252 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Records the messages that MovingObject sends to its character</summary>
+public class MessageRecorder : MonoBehaviour
+{
+	public List<string> m_Messages = new List<string>();
+	void ArrivedInToilet() { m_Messages.Add("ArrivedInToilet"); }
+	void StartEatDonut() { m_Messages.Add("StartEatDonut"); }
+	void ArrivedAtPanel() { m_Messages.Add("ArrivedAtPanel"); }
+	void ObjectArrived() { m_Messages.Add("ObjectArrived"); }
+	void OnCutsceneEvent(NotificationCenter.Notification notif) { m_Messages.Add((string)notif.data["event"]); }
+	void OnBoxLoaded() { m_Messages.Add("OnBoxLoaded"); }
+	void OnBoxUnLoaded() { m_Messages.Add("OnBoxUnLoaded"); }
+	void OnEnableInventory() { m_Messages.Add("OnEnableInventory"); }
+	void OnEnableInteractions() { m_Messages.Add("OnEnableInteractions"); }
+}
+
+public class CharacterTests : TestLevel
+{
+	/// <summary>A character from its prefab, in the player layer of the floor</summary>
+	static GameObject AddPNJ(Floor floor, string name, Vector3 position)
+	{
+		GameObject pnj = (GameObject)Object.Instantiate(Resources.Load("Prefabs/PNJ"));
+		pnj.name = name;
+		pnj.transform.parent = floor.transform.Find("PlayerLayer");
+		pnj.transform.position = position;
+		return pnj;
+	}
+
+	/// <summary>A second floor on the board, with its grid's cursor</summary>
+	static Floor AddFloor(Floor floor)
+	{
+		Floor other = Floor.Create(floor.transform.parent.GetComponent<Board>());
+		other.transform.parent = floor.transform.parent;
+		other.name = "Floor2";
+		GameObject cursor = Scenes.Child(other, "GroundLayer", "Cursor2", Vector3.zero);
+		cursor.AddComponent<Item>();
+		other.GetComponentInChildren<Grid>().m_Cursor = cursor;
+		return other;
+	}
+
+	static string Clip(MovingObject obj)
+	{
+		return obj.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
+	}
+
+	static Vector2 Cell(MovingObject obj)
+	{
+		return obj.GetGrid().WorldToGrid(obj.transform.position);
+	}
+
+	[Fact]
+	public void AClickOnTheFloorWalksPersoAroundTheWallThenItStands()
+	{
+		LoadLevel();
+		ClickWorld(new Vector3(320, 64, 0));
+		Scene.Frame(1.0f / 60);
+		Assert.StartsWith("Run_", Clip(Perso));
+		Assert.True(GameObject.Find("Cursor") != null);
+
+		float highest = 0;
+		for (int i = 0; i < 300 && Perso.IsMoving(); ++i)
+		{
+			Scene.Frame(1.0f / 60);
+			highest = Mathf.Max(highest, Perso.transform.position.y);
+		}
+
+		Assert.Equal(new Vector2(10, 2), Cell(Perso));
+		Assert.True(highest >= 7 * 32, "the path goes round the wall at column 6");
+		Assert.Equal("Stand-01_000", Clip(Perso));
+		Assert.True(GameObject.Find("Cursor") == null);
+	}
+
+	[Fact]
+	public void AClickOnAWallOrOnAnotherFloorDoesNotMovePerso()
+	{
+		Floor other = null;
+		LoadLevel(floor => other = AddFloor(floor));
+
+		// (6, 2) is a wall of the player's floor and free on the other floor
+		ClickWorld(new Vector3(192, 64, 0));
+		Scene.Run(1);
+		Assert.Equal(new Vector2(2, 2), Cell(Perso));
+		Assert.True(other.GetComponentInChildren<Grid>().IsFree(6, 2));
+	}
+
+	[Fact]
+	public void NewspaperAndBoxHidePersoAndABoxWalkIsSlower()
+	{
+		LoadLevel();
+		Post("OnInventoryItemClicked", "itemName", "Inv_Newspaper");
+		Assert.Equal(MovingObject.HiddenMode.Newspaper, Perso.GetHiddenMode());
+		Assert.False(Perso.CanMove());
+		Post("OnInventoryItemClicked", "itemName", "Inv_Newspaper");
+		Scene.Run(1);
+		Assert.Equal(MovingObject.HiddenMode.None, Perso.GetHiddenMode());
+		Assert.True(Perso.CanMove());
+
+		ClickWorld(new Vector3(64, 192, 0));
+		Scene.Run(0.5f);
+		float runDistance = Perso.transform.position.y - 64;
+		Post("OnGameOver");
+		Post("OnRetryLevel");
+
+		Post("OnInventoryItemClicked", "itemName", "Inv_Box");
+		Assert.Equal(MovingObject.HiddenMode.Box, Perso.GetHiddenMode());
+		ClickWorld(new Vector3(64, 192, 0));
+		Scene.Run(0.5f);
+		Assert.Equal(MovingObject.HiddenMode.None, Perso.GetHiddenMode());
+		Assert.StartsWith("Walk-Carton_", Clip(Perso));
+		Assert.True(Perso.transform.position.y - 64 < runDistance * 0.6f);
+		Scene.Run(2);
+		Assert.Equal(MovingObject.HiddenMode.Box, Perso.GetHiddenMode());
+		Post("OnInventoryItemClicked", "itemName", "Inv_Box");
+		Assert.False(Perso.IsHiddenInBox());
+	}
+
+	[Fact]
+	public void AGuardThatSeesPersoBecomesSuspiciousTurnsAndEndsTheGame()
+	{
+		LoadLevel(floor => AddPNJ(floor, "Guard", new Vector3(192, 256, 0)));
+		MovingObject guard = Find<MovingObject>("Guard");
+		VisionCone cone = guard.GetComponent<VisionCone>();
+		ClickWorld(new Vector3(320, 224, 0));
+		Scene.Run(0.2f);
+		Assert.False(cone.IsSuspicious());
+
+		ClickWorld(new Vector3(192, 160, 0));
+		for (int i = 0; i < 200 && !cone.IsSuspicious(); ++i)
+			Scene.Frame(1.0f / 60);
+		Assert.True(cone.IsSuspicious());
+		Assert.StartsWith("Stand_", Clip(guard));
+		Scene.Run(2);
+		Assert.Equal(new Vector2(2, 2), Cell(Perso));
+		Assert.False(cone.IsSuspicious());
+	}
+
+	[Fact]
+	public void AHiddenPersoIsNotSeenAndTheSuspicionEndsWhenLost()
+	{
+		LoadLevel(floor => AddPNJ(floor, "Guard", new Vector3(64, 160, 0)));
+		VisionCone cone = Find<VisionCone>("Guard");
+		Post("OnInventoryItemClicked", "itemName", "Inv_Newspaper");
+		Scene.Run(2);
+		Assert.False(cone.IsSuspicious());
+
+		Post("OnInventoryItemClicked", "itemName", "Inv_Newspaper");
+		Scene.Frame(1.0f / 60);
+		Assert.True(cone.IsSuspicious());
+		Post("OnInventoryItemClicked", "itemName", "Inv_Box");
+		Scene.Frame(1.0f / 60);
+		Assert.False(cone.IsSuspicious());
+		Assert.Equal("Stand_000", Clip(Find<MovingObject>("Guard")));
+	}
+
+	[Fact]
+	public void ProjectileAndBookHitsStopTheCharacterUntilItRecovers()
+	{
+		LoadLevel(floor => AddPNJ(floor, "Guard", new Vector3(512, 64, 0)));
+		MovingObject guard = Find<MovingObject>("Guard");
+
+		guard.HitByProjectile(90);
+		Assert.True(guard.IsStopped());
+		Assert.Equal("Character_Pop", guard.animation.playingClip);
+		Scene.Run(1.2f);
+		Assert.Equal("Stand_090", Clip(guard));
+		Assert.Equal(90, guard.GetAngle());
+		Scene.Run(2.2f);
+		Assert.False(guard.IsStopped());
+		Assert.Equal("Stand_000", Clip(guard));
+
+		guard.HitByBook();
+		Assert.Equal("Hit_000", Clip(guard));
+		Scene.Run(1);
+		Assert.Equal("Hit-Stand_000", Clip(guard));
+		Assert.True(guard.GetComponent<KnockOut>().IsDizzy());
+		Assert.True(guard.IsStopped());
+		Scene.Run(3);
+		Assert.False(guard.GetComponent<KnockOut>().IsDizzy());
+		Assert.False(guard.IsStopped());
+		Assert.Equal("Stand_000", Clip(guard));
+	}
+
+	[Fact]
+	public void ActionAnimationsStopPersoAndGiveBackMovingInteractionsAndInventory()
+	{
+		LoadLevel();
+		MessageRecorder recorder = GameObject.Find("Main").AddComponent<MessageRecorder>();
+		NotificationCenter.DefaultCenter.AddObserver(recorder, "OnEnableInventory");
+		System.Action<MovingObject>[] actions = {
+			p => p.Push(true), p => p.PlayGenericAction(90), p => p.HitTrolley(), p => p.PlayShootAnimation(270),
+			p => p.PlayHitAnimation(180), p => p.PlayBladeAnimation() };
+		string[] clips = { "Push_000", "Action_090", "Push_000", "Shoot_090", "Hit_180", "Attack_000" };
+		for (int i = 0; i < actions.Length; ++i)
+		{
+			recorder.m_Messages.Clear();
+			actions[i](Perso);
+			Assert.Equal(clips[i], Clip(Perso));
+			Assert.False(Perso.CanMove() && i != 0, clips[i]);
+			Scene.Run(1);
+			if (i == 0 || i == 2)
+			{
+				Perso.EnableMovingAbility();
+				continue;
+			}
+			Assert.True(Perso.CanMove(), clips[i]);
+			Assert.Equal("Stand-01_000", Clip(Perso));
+			Assert.Contains("OnEnableInventory", recorder.m_Messages);
+		}
+	}
+
+	[Fact]
+	public void MovesSendTheirArrivalMessages()
+	{
+		LoadLevel(floor => AddPNJ(floor, "Guard", new Vector3(512, 64, 0)).AddComponent<MessageRecorder>());
+		MovingObject guard = Find<MovingObject>("Guard");
+		MessageRecorder recorder = guard.GetComponent<MessageRecorder>();
+		NotificationCenter.DefaultCenter.AddObserver(recorder, "OnCutsceneEvent");
+		Grid grid = guard.GetGrid();
+		System.Func<int, GridPath> path = x => grid.ComputePathFinding(Cell(guard), new Vector2(x, 2));
+
+		guard.MoveToToilet(path(17));
+		Scene.Run(2);
+		guard.MoveToElectricalPanel(path(15));
+		Scene.Run(2);
+		Assert.Equal("Action_180", Clip(guard));
+		guard.CutsceneMoveCharacter(new Vector3(480, 64, 0), "GuardThere");
+		Scene.Run(2);
+		guard.MoveToDonut(path(17));
+		Scene.Run(2);
+
+		Assert.Equal(new[] { "ArrivedInToilet", "ArrivedAtPanel", "GuardThere", "StartEatDonut" }, recorder.m_Messages);
+	}
+
+	[Fact]
+	public void CrawlAndChangeFloor()
+	{
+		Floor other = null;
+		LoadLevel(floor => other = AddFloor(floor));
+		Perso.Crawl(90);
+		Assert.True(Perso.IsCrawling());
+		Assert.Equal("Crawl_090", Clip(Perso));
+		Perso.EndCrawl();
+		Assert.Equal("Stand-01_000", Clip(Perso));
+
+		Perso.ChangeFloor(other);
+		Assert.Same(other, Perso.m_CurrentFloor);
+		Assert.Same(other.GetComponentInChildren<Grid>(), Perso.GetGrid());
+	}
+}
