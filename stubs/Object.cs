@@ -159,10 +159,10 @@ namespace UnityEngine
         {
             if (name.Contains("/"))
             {
-                string[] parts = name.Trim('/').Split(new[] { '/' }, 2);
-                GameObject root = Scene.Objects.FirstOrDefault(g => g.transform.parent == null && g.name == parts[0] && g.activeInHierarchy);
-                Transform found = root == null ? null : root.transform.Find(parts[1]);
-                return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
+                // "/A/B" from a root, "A/B" from any object named A
+                string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+                return Scene.Objects.Where(g => g.name == parts[0] && (!name.StartsWith("/") || g.transform.parent == null))
+                    .Select(g => g.transform.Find(parts[1])).FirstOrDefault(t => t != null && t.gameObject.activeInHierarchy)?.gameObject;
             }
             return Scene.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }

@@ -14,7 +14,7 @@ public class MessageRecorder : MonoBehaviour
 	void OnBoxLoaded() { m_Messages.Add("OnBoxLoaded"); }
 	void OnBoxUnLoaded() { m_Messages.Add("OnBoxUnLoaded"); }
 	void OnEnableInventory() { m_Messages.Add("OnEnableInventory"); }
-	void OnEnableInteractions() { m_Messages.Add("OnEnableInteractions"); }
+	void OnBreakElectricalPanel() { m_Messages.Add("OnBreakElectricalPanel"); }
 }
 
 public class CharacterTests : TestLevel
@@ -127,11 +127,12 @@ public class CharacterTests : TestLevel
 		Scene.Run(0.2f);
 		Assert.False(cone.IsSuspicious());
 
-		ClickWorld(new Vector3(192, 160, 0));
-		for (int i = 0; i < 200 && !cone.IsSuspicious(); ++i)
-			Scene.Frame(1.0f / 60);
+		Perso.transform.position = new Vector3(160, 192, 0);
+		Scene.Frame(1.0f / 60);
 		Assert.True(cone.IsSuspicious());
-		Assert.StartsWith("Stand_", Clip(guard));
+		Assert.True(guard.IsStopped());
+		Assert.Equal("Stand_045", Clip(guard));
+		Assert.Equal(45, guard.GetAngle());
 		Scene.Run(2);
 		Assert.Equal(new Vector2(2, 2), Cell(Perso));
 		Assert.False(cone.IsSuspicious());
