@@ -83,7 +83,10 @@ public class GUIManager : MonoBehaviour, IInputListener
 				return null;
 			GameObject go = (GameObject)Instantiate(view);
 			if (go.transform.parent == null)
+			{
 				go.transform.parent = transform;
+				go.transform.localPosition = Vector3.zero;
+			}
 			screen = go.GetComponent<GUIScreen>();
 			screen.Hide();
 			m_Screens[type] = screen;
@@ -207,10 +210,10 @@ public class GUIManager : MonoBehaviour, IInputListener
 
 	private void OnActivatePopUp(NotificationCenter.Notification notif)
 	{
+		Display(GUIType.PopUpGUI, notif.data);
 		PopUpGUI popUp = (PopUpGUI)GetScreen(GUIType.PopUpGUI);
 		popUp.SetParameters((GameObject)notif.data["caller"], (string)notif.data["bodyText"], (string)notif.data["choice1Text"],
 			(string)notif.data["choice2Text"], (string)notif.data["choice1CB"], (string)notif.data["choice2CB"], (string)notif.data["backCB"]);
-		Display(GUIType.PopUpGUI, notif.data);
 	}
 
 	private void OnSetLevelSelectionParameters(NotificationCenter.Notification notif)

@@ -14,6 +14,7 @@ public class MessageRecorder : MonoBehaviour
 	void OnBoxLoaded() { m_Messages.Add("OnBoxLoaded"); }
 	void OnBoxUnLoaded() { m_Messages.Add("OnBoxUnLoaded"); }
 	void OnEnableInventory() { m_Messages.Add("OnEnableInventory"); }
+	void OnInventoryItemClicked(NotificationCenter.Notification notif) { m_Messages.Add((string)notif.data["itemName"]); }
 	void OnBreakElectricalPanel() { m_Messages.Add("OnBreakElectricalPanel"); }
 }
 
