@@ -96,6 +96,7 @@ namespace UnityEngine
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
+            Unibiller.Advance();
             foreach (MonoBehaviour b in Running())
                 if (!b.m_Started && Alive(b)) { b.m_Started = true; Call(b, "Start"); }
             foreach (MonoBehaviour b in Running())

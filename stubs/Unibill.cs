@@ -38,8 +38,17 @@ public static class Unibiller
 
     public static int GetPurchaseCount(PurchasableItem item) { return s_Counts.TryGetValue(item, out int n) ? n : 0; }
 
-    /// <summary>No store here: the purchase is not paid, so it fails.</summary>
-    public static void initiatePurchase(PurchasableItem item) { onPurchaseFailed?.Invoke(item); }
+    static List<PurchasableItem> s_Failing = new List<PurchasableItem>();
+
+    /// <summary>No store here: the purchase is not paid, so it fails, answered on the next frame as a store answers later.</summary>
+    public static void initiatePurchase(PurchasableItem item) { s_Failing.Add(item); }
+
+    internal static void Advance()
+    {
+        PurchasableItem[] failing = s_Failing.ToArray();
+        s_Failing.Clear();
+        foreach (PurchasableItem item in failing) onPurchaseFailed?.Invoke(item);
+    }
 
     /// <summary>Test only: the store reports the item paid.</summary>
     public static void CompletePurchaseForTest(PurchasableItem item) { s_Counts[item] = GetPurchaseCount(item) + 1; onPurchaseComplete?.Invoke(item); }
@@ -53,5 +62,6 @@ public static class Unibiller
         onBillerReady = null; onTransactionsRestored = null; onPurchaseCancelled = null;
         onPurchaseFailed = null; onPurchaseComplete = null; onPurchaseRefunded = null;
         s_Counts.Clear();
+        s_Failing.Clear();
     }
 }
