@@ -16,6 +16,12 @@ public class MessageRecorder : MonoBehaviour
 	void OnEnableInventory() { m_Messages.Add("OnEnableInventory"); }
 	void OnInventoryItemClicked(NotificationCenter.Notification notif) { m_Messages.Add((string)notif.data["itemName"]); }
 	void OnBreakElectricalPanel() { m_Messages.Add("OnBreakElectricalPanel"); }
+	void OnBrokenComputerUsed() { m_Messages.Add("OnBrokenComputerUsed"); }
+	void OnBrokenPhotocopierUsed() { m_Messages.Add("OnBrokenPhotocopierUsed"); }
+	void OnConveyorBeltAlarm() { m_Messages.Add("OnConveyorBeltAlarm"); }
+	void OnServerDestroyed() { m_Messages.Add("OnServerDestroyed"); }
+	void OnActivateSmoke() { m_Messages.Add("OnActivateSmoke"); }
+	void OnDeActivateSmoke() { m_Messages.Add("OnDeActivateSmoke"); }
 }
 
 public class CharacterTests : TestLevel
