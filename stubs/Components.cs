@@ -48,7 +48,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public static Camera main { get { return (Camera)Object.FindObjectOfType(typeof(Camera)); } }
 
         /// <summary>Orthographic, one world unit a pixel, the screen centre on the camera.</summary>

@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        static HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        static HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>();
         static HashSet<int> s_MouseDown = new HashSet<int>(), s_MouseUp = new HashSet<int>();
         static List<Touch> s_Touches = new List<Touch>();
 
@@ -39,16 +39,13 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return s_MouseDown.Contains(button); }
         public static bool GetMouseButtonUp(int button) { return s_MouseUp.Contains(button); }
         public static int touchCount { get { return s_Touches.Count; } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
 
-        /// <summary>Host: the key goes down this frame and is held until released.</summary>
+        /// <summary>Host: the key goes down and is held for this frame.</summary>
         public static void PressKey(KeyCode key) { s_Down.Add(key); s_Held.Add(key); }
-        /// <summary>Host: the key is released this frame.</summary>
-        public static void ReleaseKey(KeyCode key) { s_Held.Remove(key); s_Up.Add(key); }
         /// <summary>Host: a mouse click (button down and up) at a screen point this frame.</summary>
         public static void Click(Vector3 screenPoint, int button = 0)
         {
@@ -65,7 +62,6 @@ namespace UnityEngine
         {
             foreach (KeyCode k in s_Down) s_Held.Remove(k);
             s_Down.Clear();
-            s_Up.Clear();
             s_MouseDown.Clear();
             s_MouseUp.Clear();
             s_Touches.Clear();

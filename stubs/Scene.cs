@@ -95,7 +95,6 @@ namespace UnityEngine
         public static void Frame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
-            Time.time += deltaTime;
             Unibiller.Advance();
             foreach (MonoBehaviour b in Running())
                 if (!b.m_Started && Alive(b)) { b.m_Started = true; Call(b, "Start"); }
@@ -140,7 +139,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            GameObject copy = new GameObject(source.name, true) { layer = source.layer, isStatic = source.isStatic, tag = source.tag };
+            GameObject copy = new GameObject(source.name, true) { layer = source.layer, isStatic = source.isStatic };
             copy.m_ActiveSelf = source.m_ActiveSelf;
             map[source] = copy;
             map[source.transform] = copy.transform;

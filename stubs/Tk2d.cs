@@ -62,7 +62,6 @@ public class tk2dSprite : tk2dBaseSprite { }
 public class tk2dSpriteAnimationFrame
 {
     public bool triggerEvent;
-    public string eventInfo = "";
 }
 
 [Serializable]
@@ -98,7 +97,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 
     public tk2dSpriteAnimationClip CurrentClip { get { return anim.clips.Length > clipId && clipId >= 0 ? anim.clips[clipId] : null; } }
     public bool Paused { get { return m_Paused; } }
-    public bool Playing { get { return m_Playing; } }
 
     /// <summary>Adds a clip: "name:frames:fps[:once][:eventFrame]".</summary>
     public void AddClip(string spec)
@@ -130,7 +128,6 @@ public class tk2dAnimatedSprite : tk2dSprite
         m_Playing = true;
         m_Paused = false;
     }
-    public void Stop() { m_Playing = false; }
     public void Pause() { m_Paused = true; }
     public void Resume() { m_Paused = false; }
 

@@ -26,28 +26,6 @@ public class MessageRecorder : MonoBehaviour
 
 public class CharacterTests : TestLevel
 {
-	/// <summary>A character from its prefab, in the player layer of the floor</summary>
-	static GameObject AddPNJ(Floor floor, string name, Vector3 position)
-	{
-		GameObject pnj = (GameObject)Object.Instantiate(Resources.Load("Prefabs/PNJ"));
-		pnj.name = name;
-		pnj.transform.parent = floor.transform.Find("PlayerLayer");
-		pnj.transform.position = position;
-		return pnj;
-	}
-
-	/// <summary>A second floor on the board, with its grid's cursor</summary>
-	static Floor AddFloor(Floor floor)
-	{
-		Floor other = Floor.Create(floor.transform.parent.GetComponent<Board>());
-		other.transform.parent = floor.transform.parent;
-		other.name = "Floor2";
-		GameObject cursor = Scenes.Child(other, "GroundLayer", "Cursor2", Vector3.zero);
-		cursor.AddComponent<Item>();
-		other.GetComponentInChildren<Grid>().m_Cursor = cursor;
-		return other;
-	}
-
 	static string Clip(MovingObject obj)
 	{
 		return obj.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
@@ -84,7 +62,7 @@ public class CharacterTests : TestLevel
 	public void AClickOnAWallOrOnAnotherFloorDoesNotMovePerso()
 	{
 		Floor other = null;
-		LoadLevel(floor => other = AddFloor(floor));
+		LoadLevel(floor => other = SecondFloor(floor));
 
 		// (6, 2) is a wall of the player's floor and free on the other floor
 		ClickWorld(new Vector3(192, 64, 0));
@@ -246,7 +224,7 @@ public class CharacterTests : TestLevel
 	public void CrawlAndChangeFloor()
 	{
 		Floor other = null;
-		LoadLevel(floor => other = AddFloor(floor));
+		LoadLevel(floor => other = SecondFloor(floor));
 		Perso.Crawl(90);
 		Assert.True(Perso.IsCrawling());
 		Assert.Equal("Crawl_090", Clip(Perso));

@@ -68,15 +68,8 @@ public class GridTests : TestLevel
 	{
 		LoadLevel(floor =>
 		{
-			GameObject witness = (GameObject)Object.Instantiate(Resources.Load("Prefabs/PNJ"));
-			witness.name = "Witness";
-			witness.transform.parent = floor.transform.Find("PlayerLayer");
-			witness.transform.position = new Vector3(64, 128, 0);
-			GameObject scientist = (GameObject)Object.Instantiate(Resources.Load("Prefabs/PNJ"));
-			scientist.name = "Scientist";
-			scientist.transform.parent = floor.transform.Find("PlayerLayer");
-			scientist.transform.position = new Vector3(128, 96, 0);
-			scientist.AddComponent<CyborgScientist>();
+			AddPNJ(floor, "Witness", new Vector3(64, 128, 0));
+			AddPNJ(floor, "Scientist", new Vector3(128, 96, 0)).AddComponent<CyborgScientist>();
 			Scenes.Interactive(floor, "Panel", new Vector3(96, 32, 0), Vector2.zero, Vector2.zero).AddComponent<ElectricalPanelInteraction>();
 		});
 		Inventory inventory = GameObject.Find("Main").GetComponent<Inventory>();
@@ -120,13 +113,7 @@ public class GridTests : TestLevel
 	[Fact]
 	public void AClosedDoorStopsTheSightOfAGuard()
 	{
-		LoadLevel(floor =>
-		{
-			GameObject guard = (GameObject)Object.Instantiate(Resources.Load("Prefabs/PNJ"));
-			guard.name = "Guard";
-			guard.transform.parent = floor.transform.Find("PlayerLayer");
-			guard.transform.position = new Vector3(320, 400, 0);
-		});
+		LoadLevel(floor => AddPNJ(floor, "Guard", new Vector3(320, 400, 0)));
 		VisionCone cone = Find<VisionCone>("Guard");
 		Perso.transform.position = new Vector3(320, 256, 0);
 		Scene.Frame(1.0f / 60);

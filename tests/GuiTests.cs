@@ -4,36 +4,14 @@ using Xunit;
 
 public class GuiTests : TestLevel
 {
-	static GUIManager Gui
-	{
-		get { return (GUIManager)Object.FindObjectOfType(typeof(GUIManager)); }
-	}
-
-	static T ScreenOf<T>(GUIManager.GUIType type) where T : GUIScreen
-	{
-		return (T)Gui.GetScreen(type);
-	}
-
 	static void Show(GUIManager.GUIType type, params object[] more)
 	{
 		Post("OnDisplayScreen", new object[] { "screenID", type }.Concat(more).ToArray());
 		Scene.Frame(1.0f / 60);
 	}
 
-	static bool Shown(GUIManager.GUIType type)
-	{
-		return Gui.GetShownScreens().Contains(Gui.GetScreen(type));
-	}
 
-	static GameObject Part(GUIScreen screen, string path)
-	{
-		return screen.transform.Find(path).gameObject;
-	}
 
-	static string Text(GUIScreen screen, string path)
-	{
-		return screen.transform.Find(path).GetComponentsInChildren<tk2dTextMesh>()[0].committedText;
-	}
 
 	static void LoadMenus(MenuScheduler.MenuState state)
 	{

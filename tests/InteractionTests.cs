@@ -31,16 +31,6 @@ public class InteractionTests : TestLevel
 		return sprite;
 	}
 
-	static Floor SecondFloor(Floor floor)
-	{
-		Floor other = Floor.Create(floor.transform.parent.GetComponent<Board>());
-		other.transform.parent = floor.transform.parent;
-		other.name = "Floor2";
-		GameObject cursor = Scenes.Child(other, "GroundLayer", "Cursor2", Vector3.zero);
-		cursor.AddComponent<Item>();
-		other.GetComponentInChildren<Grid>().m_Cursor = cursor;
-		return other;
-	}
 
 	static void Enter(Vector3 position)
 	{

@@ -4,31 +4,6 @@ using Xunit;
 
 public class MenuTests : TestLevel
 {
-	static GUIManager Gui
-	{
-		get { return (GUIManager)Object.FindObjectOfType(typeof(GUIManager)); }
-	}
-
-	static T ScreenOf<T>(GUIManager.GUIType type) where T : GUIScreen
-	{
-		return (T)Gui.GetScreen(type);
-	}
-
-	static bool Shown(GUIManager.GUIType type)
-	{
-		return Gui.GetShownScreens().Contains(Gui.GetScreen(type));
-	}
-
-	static GameObject Part(GUIScreen screen, string path)
-	{
-		return screen.transform.Find(path).gameObject;
-	}
-
-	static string Text(GUIScreen screen, string path)
-	{
-		return screen.transform.Find(path).GetComponentsInChildren<tk2dTextMesh>()[0].committedText;
-	}
-
 	static void LoadMenus(MenuScheduler.MenuState state, bool inMenuScene = true, bool progressAnim = false, int level = 0)
 	{
 		Application.LoadLevel("Menus");

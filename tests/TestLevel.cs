@@ -50,7 +50,7 @@ public abstract class TestLevel
 	/// <summary>Clicks a GUI object, placed from the screen centre</summary>
 	protected static void ClickGui(GameObject target)
 	{
-		Vector3 offset = target.transform.position - UnityEngine.Object.FindObjectOfType(typeof(GUIManager)).GetTransform().position;
+		Vector3 offset = target.transform.position - Gui.transform.position;
 		Input.Click(new Vector3(offset.x + Screen.width / 2, offset.y + Screen.height / 2, 0));
 		Scene.Frame(1.0f / 60);
 	}
@@ -61,19 +61,58 @@ public abstract class TestLevel
 		Scene.Frame(1.0f / 60);
 	}
 
+	/// <summary>A character from its prefab, in the player layer of the floor</summary>
+	protected static GameObject AddPNJ(Floor floor, string name, Vector3 position)
+	{
+		GameObject pnj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/PNJ"));
+		pnj.name = name;
+		pnj.transform.parent = floor.transform.Find("PlayerLayer");
+		pnj.transform.position = position;
+		return pnj;
+	}
+
+	/// <summary>A second floor on the board, with its grid's cursor</summary>
+	protected static Floor SecondFloor(Floor floor)
+	{
+		Floor other = Floor.Create(floor.transform.parent.GetComponent<Board>());
+		other.transform.parent = floor.transform.parent;
+		other.name = "Floor2";
+		GameObject cursor = Scenes.Child(other, "GroundLayer", "Cursor2", Vector3.zero);
+		cursor.AddComponent<Item>();
+		other.GetComponentInChildren<Grid>().m_Cursor = cursor;
+		return other;
+	}
+
+	protected static GUIManager Gui
+	{
+		get { return (GUIManager)UnityEngine.Object.FindObjectOfType(typeof(GUIManager)); }
+	}
+
+	protected static T ScreenOf<T>(GUIManager.GUIType type) where T : GUIScreen
+	{
+		return (T)Gui.GetScreen(type);
+	}
+
+	protected static bool Shown(GUIManager.GUIType type)
+	{
+		return Gui.GetShownScreens().Contains(Gui.GetScreen(type));
+	}
+
+	protected static GameObject Part(GUIScreen screen, string path)
+	{
+		return screen.transform.Find(path).gameObject;
+	}
+
+	protected static string Text(GUIScreen screen, string path)
+	{
+		return screen.transform.Find(path).GetComponentsInChildren<tk2dTextMesh>()[0].committedText;
+	}
+
 	protected static void Post(string notification, params object[] keysAndValues)
 	{
 		Hashtable data = new Hashtable();
 		for (int i = 0; i < keysAndValues.Length; i += 2)
 			data.Add(keysAndValues[i], keysAndValues[i + 1]);
 		NotificationCenter.DefaultCenter.PostNotification(null, notification, data);
-	}
-}
-
-static class ObjectExtensions
-{
-	public static Transform GetTransform(this UnityEngine.Object obj)
-	{
-		return ((Component)obj).transform;
 	}
 }
