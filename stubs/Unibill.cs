@@ -18,7 +18,9 @@ public static class Unibiller
 {
     public static event Action<UnibillState> onBillerReady;
     public static event Action<bool> onTransactionsRestored;
+#pragma warning disable CS0414 // no user here to cancel a purchase
     public static event Action<PurchasableItem> onPurchaseCancelled;
+#pragma warning restore CS0414
     public static event Action<PurchasableItem> onPurchaseFailed;
     public static event Action<PurchasableItem> onPurchaseComplete;
     public static event Action<PurchasableItem> onPurchaseRefunded;

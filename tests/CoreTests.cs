@@ -67,6 +67,9 @@ public class CoreTests : TestLevel
 		PlayerPrefs.Reload();
 		Assert.True(StaticSave.IsUnlocked());
 		Assert.True(purchase.IsFullGameUnlocked());
+		StaticSave.SetUnlocked(false);
+		Unibiller.RestoreForTest();
+		Assert.True(StaticSave.IsUnlocked());
 
 		Unibiller.RefundForTest(Unibiller.AllPurchasableItems[0]);
 		PlayerPrefs.Reload();

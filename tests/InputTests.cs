@@ -29,6 +29,18 @@ public class InputTests : TestLevel
 	}
 
 	[Fact]
+	public void CameraKeysScrollTheCameraAndTeleportBringsItBackOverPerso()
+	{
+		LoadLevel();
+		Transform camera = Camera.main.transform;
+		float x = camera.position.x;
+		PressKey(KeyCode.D);
+		Assert.True(camera.position.x > x);
+		PressKey(KeyCode.Return);
+		Assert.Equal((Vector2)Perso.transform.position, (Vector2)camera.position);
+	}
+
+	[Fact]
 	public void EscapeTakenByTheGuiKeepsTheSameFramesClickFromTheGrid()
 	{
 		LoadLevel();

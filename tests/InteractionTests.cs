@@ -209,6 +209,14 @@ public class InteractionTests : TestLevel
 		PressKey(KeyCode.E);
 		Assert.True(Find<Renderer>("Light_Reversed").enabled);
 		Assert.False(Find<Renderer>("Light_Normal").enabled);
+		Save.SaveState();
+		PressKey(KeyCode.E);
+		Post("OnGameOver");
+		Assert.Equal(ConveyorBelt.ConveyorBeltState.Reversed, conveyor.GetState());
+		Assert.True(Find<Renderer>("Light_Reversed").enabled);
+		Post("OnRetryLevel");
+		Assert.Equal(ConveyorBelt.ConveyorBeltState.Normal, conveyor.GetState());
+		Assert.True(Find<Renderer>("Light_Normal").enabled);
 	}
 
 	[Fact]
@@ -253,6 +261,10 @@ public class InteractionTests : TestLevel
 		Assert.Equal(SPOT.x + 64, GameObject.Find("Distributor").transform.position.x);
 		Assert.True(hidden.IsActivable());
 		Assert.True(Perso.CanMove());
+		Post("OnRetryLevel");
+		Assert.Equal(SPOT.x, GameObject.Find("Distributor").transform.position.x);
+		Assert.False(grid.IsFree(14, 7));
+		Assert.False(hidden.IsActivable());
 	}
 
 	[Fact]
@@ -273,6 +285,11 @@ public class InteractionTests : TestLevel
 		PressKey(KeyCode.Return);
 		Assert.False(GameObject.Find("Main").GetComponent<GameManager>().IsPaused());
 		Assert.Equal("Inv_LaxativeDonut", Slot(1).m_Name);
+		Post("OnRetryLevel");
+		Enter(SPOT);
+		PressKey(KeyCode.E);
+		PressKey(KeyCode.Return);
+		Assert.Equal("Inv_Donut", Slot(2).m_Name);
 	}
 
 	[Fact]
@@ -328,7 +345,7 @@ public class InteractionTests : TestLevel
 
 		GUIManager gui = GameObject.Find("Main").GetComponent<GUIManager>();
 		Assert.Same(gui.GetScreen(GUIManager.GUIType.LevelSelectionGUI), gui.GetShownScreens()[0]);
-		Assert.False(gui.GetShownScreens().Contains(gui.GetScreen(GUIManager.GUIType.IngameGUI)));
+		Assert.DoesNotContain(gui.GetScreen(GUIManager.GUIType.IngameGUI), gui.GetShownScreens());
 		Assert.True(StaticSave.GetCurrentProfile().IsLevelUnlocked(0, 1));
 	}
 
@@ -382,6 +399,9 @@ public class InteractionTests : TestLevel
 
 		Assert.Equal("Lower", Perso.m_CurrentFloor.name);
 		Assert.True(Perso.CanMove());
+		Assert.True(broken.enabled);
+		Save.SaveState();
+		Post("OnGameOver");
 		Assert.True(broken.enabled);
 		Assert.True(GameObject.Find("Board/Floor1") == null);
 	}
@@ -438,6 +458,8 @@ public class InteractionTests : TestLevel
 		Assert.True(GameObject.Find("Copier_Broken") != null);
 		copier.Activate(false);
 		Assert.Single(recorder.m_Messages);
+		Post("OnRetryLevel");
+		Assert.True(GameObject.Find("Copier_Broken") == null);
 	}
 
 	[Fact]
@@ -469,6 +491,10 @@ public class InteractionTests : TestLevel
 		Assert.True(grid.IsFree(14, 9));
 		Assert.Equal("None", Slot(0).m_Name);
 		Assert.False(Find<SecurityDoorInteraction>("SecurityLeft").IsActivable());
+		Post("OnRetryLevel");
+		Assert.False(grid.IsFree(14, 9));
+		Assert.False(grid.IsFree(14, 12));
+		Assert.True(Find<SecurityDoorInteraction>("SecurityLeft").IsActivable());
 	}
 
 	[Fact]
@@ -572,6 +598,10 @@ public class InteractionTests : TestLevel
 		Assert.True(Find<BreakableWindow>("Window").IsBroken());
 		Assert.Equal(SPOT.x, GameObject.Find("Trolley_3").transform.position.x, 1);
 		Assert.True(Perso.CanMove());
+		Post("OnRetryLevel");
+		Assert.False(Find<BreakableWindow>("Window").IsBroken());
+		Assert.True(Find<Renderer>("Trolley").enabled);
+		Assert.False(Find<Renderer>("Trolley_3").enabled);
 	}
 
 	[Fact]
