@@ -75,8 +75,8 @@ public class GUIManager : MonoBehaviour, IInputListener
 
 	public GUIScreen GetScreen(GUIType type)
 	{
-		GUIScreen screen;
-		if (!m_Screens.TryGetValue(type, out screen) || screen == null)
+		GUIScreen screen = Existing(type);
+		if (screen == null)
 		{
 			Object view = Resources.Load("GUI/" + type);
 			if (view == null)
@@ -177,10 +177,18 @@ public class GUIManager : MonoBehaviour, IInputListener
 		screen.Show();
 	}
 
-	private void Hide(GUIType type)
+	/// <summary>The screen of that type if it was made, else null</summary>
+	private GUIScreen Existing(GUIType type)
 	{
 		GUIScreen screen;
-		if (m_Screens.TryGetValue(type, out screen) && screen != null && screen.gameObject.activeSelf)
+		m_Screens.TryGetValue(type, out screen);
+		return screen;
+	}
+
+	private void Hide(GUIType type)
+	{
+		GUIScreen screen = Existing(type);
+		if (screen != null && screen.gameObject.activeSelf)
 			screen.Hide();
 	}
 
@@ -196,15 +204,15 @@ public class GUIManager : MonoBehaviour, IInputListener
 
 	private void OnActivateScreen(NotificationCenter.Notification notif)
 	{
-		GUIScreen screen;
-		if (m_Screens.TryGetValue((GUIType)notif.data["screenID"], out screen) && screen != null)
+		GUIScreen screen = Existing((GUIType)notif.data["screenID"]);
+		if (screen != null)
 			screen.Activate(true);
 	}
 
 	private void OnDeActivateScreen(NotificationCenter.Notification notif)
 	{
-		GUIScreen screen;
-		if (m_Screens.TryGetValue((GUIType)notif.data["screenID"], out screen) && screen != null)
+		GUIScreen screen = Existing((GUIType)notif.data["screenID"]);
+		if (screen != null)
 			screen.Activate(false);
 	}
 

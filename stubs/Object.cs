@@ -266,8 +266,15 @@ namespace UnityEngine
         {
             MethodInfo m = FindMethod(target.GetType(), name, value == null ? 0 : 1) ?? FindMethod(target.GetType(), name, value == null ? 1 : 0);
             if (m == null) return false;
-            m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { value });
+            Call(m, target, m.GetParameters().Length == 0 ? null : new[] { value });
             return true;
+        }
+
+        /// <summary>Calls the method, letting its own exception through rather than the reflection wrapper.</summary>
+        public static void Call(MethodInfo m, object target, object[] arguments)
+        {
+            try { m.Invoke(target, arguments); }
+            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
 
         public static bool Send(GameObject go, string name, object value)

@@ -79,9 +79,7 @@ namespace UnityEngine
         static void Call(MonoBehaviour b, string method)
         {
             MethodInfo m = Messages.FindMethod(b.GetType(), method, 0);
-            if (m == null) return;
-            try { m.Invoke(b, null); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            if (m != null) Messages.Call(m, b, null);
         }
 
         static List<MonoBehaviour> Running()
