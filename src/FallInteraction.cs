@@ -177,6 +177,7 @@ public class FallInteraction : InteractionBase, IStateObject
 
     public void ResetToInitialState()
     {
+        m_Broken = false;
         renderer.enabled = true;
         m_BrokenVersion.renderer.enabled = false;
         m_QuestionIcon.gameObject.SetActive(false);

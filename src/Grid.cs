@@ -5,9 +5,10 @@ using UnityEngine;
 /// The walkable grid of a floor over its tile map: one point every 32 world units.
 /// <para> m_DefaultGrid holds a value a point: 0 free, 1 wall, a negative area value closed until OnAddOpenedValue opens it. </para>
 /// <para> Items' collider zones block the points they cover, their occluders stop sight. A click on a free point walks the player there. </para>
+/// <para> The opened values follow the level's save: a retry closes them all, a game over opens the saved ones. </para>
 /// </summary>
 [AddComponentMenu("Scripts/Level Structure/Grid")]
-public class Grid : MonoBehaviour, IInputListener
+public class Grid : MonoBehaviour, IInputListener, IStateObject
 {
 	public const float CELL_SIZE = 32.0f;
 
@@ -22,6 +23,7 @@ public class Grid : MonoBehaviour, IInputListener
 	private List<RaycastZone> m_ColliderZones = new List<RaycastZone>();
 	private List<RaycastZone> m_Occluders = new List<RaycastZone>();
 	private List<int> m_OpenedValues = new List<int>();
+	private List<int> m_PreviousOpenedValues = new List<int>();
 	private MovingObject m_Player;
 
 	void Start()
@@ -37,6 +39,7 @@ public class Grid : MonoBehaviour, IInputListener
 
 		if (m_InputScheduler != null)
 			Register();
+		SaveInitialState();
 	}
 
 	#region IInputListener methods
@@ -244,7 +247,26 @@ public class Grid : MonoBehaviour, IInputListener
 
 	private void OnGamePreReset()
 	{
-		m_OpenedValues.Clear();
 		PlayerArrived();
+	}
+
+	public void SaveInitialState()
+	{
+		m_DynamicSave.AddStateObject(this);
+	}
+
+	public void SaveState(Vector3 playerPos, Vector3 cameraPos)
+	{
+		m_PreviousOpenedValues = new List<int>(m_OpenedValues);
+	}
+
+	public void ResetToInitialState()
+	{
+		m_OpenedValues.Clear();
+	}
+
+	public void ResetToPreviousState()
+	{
+		m_OpenedValues = new List<int>(m_PreviousOpenedValues);
 	}
 }

@@ -4,9 +4,10 @@ using UnityEngine;
 /// <summary>
 /// The player's 3 inventory slots.
 /// <para> Items come and go by OnAddItemToInventory / OnRemoveItemFromInventory; the data file Resources/InventoryItems lists the items usable anywhere. </para>
+/// <para> The slots follow the level's save: a retry empties them, a game over gives back the saved ones. </para>
 /// </summary>
 [AddComponentMenu("Scripts/Game/Inventory")]
-public class Inventory : MonoBehaviour
+public class Inventory : MonoBehaviour, IStateObject
 {
 	public class InventoryItem
 	{
@@ -18,9 +19,15 @@ public class Inventory : MonoBehaviour
 		public string m_CurrentIcon;
 		public string m_ActivationIcon;
 		public string m_DeActivationIcon;
+
+		public InventoryItem Copy()
+		{
+			return (InventoryItem)MemberwiseClone();
+		}
 	}
 
 	private InventoryItem[] m_Items = { new InventoryItem(), new InventoryItem(), new InventoryItem() };
+	private InventoryItem[] m_PreviousItems;
 	private List<string> m_AlwaysActiveItems = new List<string>();
 	private BladeLauncher m_BladeLauncher;
 
@@ -37,6 +44,11 @@ public class Inventory : MonoBehaviour
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnAddItemToInventory");
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnRemoveItemFromInventory");
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnInventoryItemClicked");
+	}
+
+	void Start()
+	{
+		SaveInitialState();
 	}
 
 	void Update()
@@ -73,6 +85,28 @@ public class Inventory : MonoBehaviour
 		while (items.Count < m_Items.Length)
 			items.Add(new InventoryItem());
 		m_Items = items.ToArray();
+		NotificationCenter.DefaultCenter.PostNotification(this, "OnInventoryChanged");
+	}
+
+	public void SaveInitialState()
+	{
+		((DynamicSave)FindObjectOfType(typeof(DynamicSave))).AddStateObject(this);
+	}
+
+	public void SaveState(Vector3 playerPos, Vector3 cameraPos)
+	{
+		m_PreviousItems = System.Array.ConvertAll(m_Items, item => item.Copy());
+	}
+
+	public void ResetToInitialState()
+	{
+		m_Items = new InventoryItem[] { new InventoryItem(), new InventoryItem(), new InventoryItem() };
+		NotificationCenter.DefaultCenter.PostNotification(this, "OnInventoryChanged");
+	}
+
+	public void ResetToPreviousState()
+	{
+		m_Items = System.Array.ConvertAll(m_PreviousItems, item => item.Copy());
 		NotificationCenter.DefaultCenter.PostNotification(this, "OnInventoryChanged");
 	}
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A character knocked out by a book: dizzy for a while, then it recovers.
+/// A character knocked out by a book: dizzy for a while, then it recovers; a retry wakes it, a game over leaves it down.
 /// </summary>
 [AddComponentMenu("Scripts/Characters/KnockOut")]
 public class KnockOut : MonoBehaviour
@@ -14,7 +14,7 @@ public class KnockOut : MonoBehaviour
 
 	void Start()
 	{
-		NotificationCenter.DefaultCenter.AddObserver(this, "OnGamePreReset");
+		NotificationCenter.DefaultCenter.AddObserver(this, "OnGameResetToInitialState");
 	}
 
 	void Update()
@@ -40,7 +40,7 @@ public class KnockOut : MonoBehaviour
 		m_DizzyTimer = 0.0f;
 	}
 
-	private void OnGamePreReset()
+	private void OnGameResetToInitialState()
 	{
 		m_DizzyTimer = -1.0f;
 	}

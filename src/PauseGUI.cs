@@ -59,9 +59,11 @@ public class PauseGUI : GUIScreen
 		switch (item)
 		{
 			case "Cont_Retry":
-				args.Add("screenID", GUIManager.GUIType.PauseGUI);
-				NotificationCenter.DefaultCenter.PostNotification(this, "OnHideScreen", args);
-				NotificationCenter.DefaultCenter.PostNotification(this, "OnUnPauseGame");
+				m_CurrentEntry					= 0;
+				m_Fading						= true;
+				m_IsActive						= false;
+				args.Add("screenID", GUIManager.GUIType.FadeGUI);
+				NotificationCenter.DefaultCenter.PostNotification(this, "OnDisplayScreen", args);
 				break;
 			case "Cont_Stage":
 				m_CurrentEntry					= 1;

@@ -170,6 +170,23 @@ public class CharacterTests : TestLevel
 	}
 
 	[Fact]
+	public void AKnockedOutCharacterStaysDownThroughAGameOverAndWakesOnARetry()
+	{
+		LoadLevel(floor => AddPNJ(floor, "Guard", new Vector3(544, 64, 0)));
+		MovingObject guard = Find<MovingObject>("Guard");
+		guard.transform.position = new Vector3(544, 160, 0);
+		guard.HitByBook();
+		Scene.Run(1);
+
+		Post("OnGameOver");
+		Assert.True(guard.GetComponent<KnockOut>().IsDizzy());
+		Assert.Equal(new Vector2(544, 160), (Vector2)guard.transform.position);
+		Post("OnRetryLevel");
+		Assert.False(guard.GetComponent<KnockOut>().IsDizzy());
+		Assert.Equal(new Vector2(544, 64), (Vector2)guard.transform.position);
+	}
+
+	[Fact]
 	public void ActionAnimationsStopPersoAndGiveBackMovingInteractionsAndInventory()
 	{
 		LoadLevel();

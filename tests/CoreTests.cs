@@ -48,9 +48,29 @@ public class CoreTests : TestLevel
 		Assert.Equal(new Vector2(320, 384), (Vector2)Perso.transform.position);
 		Assert.False(Perso.IsHiddenInBox());
 
-		Post("OnRetryLevel");
+		PressKey(KeyCode.Escape);
+		PressKey(KeyCode.Return);
+		Scene.Run(0.6f);
+		Assert.False(Shown(GUIManager.GUIType.PauseGUI));
 		Assert.Equal(new Vector2(64, 64), (Vector2)Perso.transform.position);
 		Assert.Equal(MovingObject.HiddenMode.None, Perso.GetHiddenMode());
+	}
+
+	[Fact]
+	public void TheInventoryIsEmptiedByARetryAndGivenBackAsSavedByAGameOver()
+	{
+		LoadLevel();
+		Inventory inventory = GameObject.Find("Main").GetComponent<Inventory>();
+		Post("OnAddItemToInventory", "itemName", "Inv_Box");
+		GameObject.Find("Main").GetComponent<DynamicSave>().SaveState();
+		Post("OnAddItemToInventory", "itemName", "Inv_Newspaper");
+
+		Post("OnGameOver");
+		Assert.Equal("Inv_Box", inventory.GetItem(0).m_Name);
+		Assert.Equal("None", inventory.GetItem(1).m_Name);
+		Post("OnRetryLevel");
+		Assert.Equal("None", inventory.GetItem(0).m_Name);
+		Assert.False(Part(ScreenOf<InventoryGUI>(GUIManager.GUIType.InventoryGUI), "Cont_Bt_Obj_1").activeSelf);
 	}
 
 	[Fact]

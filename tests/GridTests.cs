@@ -78,6 +78,7 @@ public class GridTests : TestLevel
 
 		Post("OnAddItemToInventory", "itemName", "Inv_Blade");
 		Scene.Frame(1.0f / 60);
+		GameObject.Find("Main").GetComponent<DynamicSave>().SaveState();
 		Assert.Equal("Inv_Blade_Off", inventory.GetItem(0).m_CurrentIcon);
 		Scene.Run(2);
 		witnessObject.transform.position = new Vector3(576, 64, 0);

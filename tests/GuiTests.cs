@@ -64,6 +64,7 @@ public class GuiTests : TestLevel
 		PressKey(KeyCode.Escape);
 		Assert.Equal("Cont_Retry", navBar.parent.name);
 		PressKey(KeyCode.Return);
+		Scene.Run(0.6f);
 		Assert.False(Shown(GUIManager.GUIType.PauseGUI));
 	}
 

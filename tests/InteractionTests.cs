@@ -289,7 +289,8 @@ public class InteractionTests : TestLevel
 		Enter(SPOT);
 		PressKey(KeyCode.E);
 		PressKey(KeyCode.Return);
-		Assert.Equal("Inv_Donut", Slot(2).m_Name);
+		Assert.Equal("Inv_Donut", Slot(0).m_Name);
+		Assert.Equal("None", Slot(1).m_Name);
 	}
 
 	[Fact]
@@ -391,6 +392,7 @@ public class InteractionTests : TestLevel
 	{
 		LoadLevel(floor => LowerFloorObjects(floor, Add<FallInteraction>(floor, "Fall", SPOT, new Vector2(-32, -32), new Vector2(32, 32)), "Fall_000:6:12:once"));
 		Renderer broken = Find<Renderer>("Fall_Broken");
+		FallInteraction fall = Find<FallInteraction>("Fall");
 		Assert.False(broken.enabled);
 		Enter(SPOT);
 		Assert.False(Perso.CanMove());
@@ -404,6 +406,13 @@ public class InteractionTests : TestLevel
 		Post("OnGameOver");
 		Assert.True(broken.enabled);
 		Assert.True(GameObject.Find("Board/Floor1") == null);
+
+		// The floor shown again, as the floors' display (outside this code) does: a retry makes the pipe whole for good
+		fall.m_FloorToHide.gameObject.SetActive(true);
+		Post("OnRetryLevel");
+		Scene.Frame(1.0f / 60);
+		Post("OnGameOver");
+		Assert.False(broken.enabled);
 	}
 
 	[Fact]
@@ -491,10 +500,27 @@ public class InteractionTests : TestLevel
 		Assert.True(grid.IsFree(14, 9));
 		Assert.Equal("None", Slot(0).m_Name);
 		Assert.False(Find<SecurityDoorInteraction>("SecurityLeft").IsActivable());
+		Save.SaveState();
+		Post("OnGameOver");
+		Assert.True(grid.IsFree(14, 12));
 		Post("OnRetryLevel");
 		Assert.False(grid.IsFree(14, 9));
 		Assert.False(grid.IsFree(14, 12));
 		Assert.True(Find<SecurityDoorInteraction>("SecurityLeft").IsActivable());
+		Scene.Frame(1.0f / 60);
+		Post("OnGameOver");
+		Assert.False(grid.IsFree(14, 12));
+	}
+
+	[Fact]
+	public void AnObjectThatStartsAfterTheSaveIsSavedAndComesBackByAGameOver()
+	{
+		CoffeeCupInteraction cup = null;
+		LoadLevel(floor => (cup = Add<CoffeeCupInteraction>(floor, "Cup", SPOT, new Vector2(-32, -32), new Vector2(32, 32))).gameObject.SetActive(false));
+		cup.gameObject.SetActive(true);
+		Scene.Frame(1.0f / 60);
+		Post("OnGameOver");
+		Assert.True(cup.IsActivable());
 	}
 
 	[Fact]
