@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Shows the screens, each made from its view in Resources/GUI the first time, and hands them the input:
-/// keys to the shown screens (newest first), clicks and roll-overs on their items and buttons.
+/// keys to the shown screens (newest first), clicks and roll-overs on the items and buttons of the newest screen that has some, none during a fade.
 /// <para> A collider on layer GUIButton is a button, on layer GUIInteractiveItem an item. </para>
 /// </summary>
 [AddComponentMenu("Scripts/GUI/GUIManager")]
@@ -20,7 +20,7 @@ public class GUIManager : MonoBehaviour, IInputListener
 	public float m_FadeTime = 0.25f;
 	public InputScheduler m_InputScheduler;
 
-	// Level selection parameters waiting for the screen, kept across scene loads
+	// Level selection parameters waiting for the screen, with the level being left when posted from a level, kept across scene loads
 	private static Hashtable s_LevelSelectionParameters;
 
 	private Dictionary<GUIType, GUIScreen> m_Screens = new Dictionary<GUIType, GUIScreen>();
@@ -119,21 +119,15 @@ public class GUIManager : MonoBehaviour, IInputListener
 				return false;
 		}
 
+		if (m_FadeTimer >= 0.0f)
+			return true;
+
 		Vector3 mouse = InputWrapper.Wrapper.GetMousePosition();
 		Vector3 point = transform.position + new Vector3(mouse.x - Screen.width / 2, mouse.y - Screen.height / 2, -1000.0f);
 		Ray ray = new Ray(point, Vector3.forward);
-		GUIScreen hitScreen = null;
-		Collider hit = null;
-		foreach (GUIScreen screen in GetShownScreens())
-		{
-			RaycastHit hitInfo;
-			hit = System.Array.Find(screen.GetComponentsInChildren<Collider>(), col => col.Raycast(ray, out hitInfo, 2000.0f));
-			if (hit != null)
-			{
-				hitScreen = screen;
-				break;
-			}
-		}
+		GUIScreen hitScreen = GetShownScreens().Find(screen => screen.GetComponentsInChildren<Collider>().Length > 0);
+		RaycastHit hitInfo;
+		Collider hit = hitScreen == null ? null : System.Array.Find(hitScreen.GetComponentsInChildren<Collider>(), col => col.Raycast(ray, out hitInfo, 2000.0f));
 
 		bool isButton = hit != null && hit.gameObject.layer == LayerMask.NameToLayer("GUIButton");
 		string rollOver = hit != null && !isButton ? hit.name : null;
@@ -169,6 +163,12 @@ public class GUIManager : MonoBehaviour, IInputListener
 		{
 			Hashtable parameters = s_LevelSelectionParameters;
 			s_LevelSelectionParameters = null;
+			if ((bool)parameters["progressAnim"] && parameters.ContainsKey("worldLeft"))
+			{
+				// The progress starts from the level just finished
+				((LevelSelectionv2GUI)screen).SetParameters((int)parameters["worldLeft"], (int)parameters["levelLeft"], (bool)parameters["isInMenuScene"], false);
+				screen.Show();
+			}
 			((LevelSelectionv2GUI)screen).SetParameters((int)parameters["world"], (int)parameters["level"], (bool)parameters["isInMenuScene"], (bool)parameters["progressAnim"]);
 		}
 
@@ -227,5 +227,11 @@ public class GUIManager : MonoBehaviour, IInputListener
 	private void OnSetLevelSelectionParameters(NotificationCenter.Notification notif)
 	{
 		s_LevelSelectionParameters = (Hashtable)notif.data.Clone();
+		GameManager gameManager = (GameManager)FindObjectOfType(typeof(GameManager));
+		if (gameManager != null)
+		{
+			s_LevelSelectionParameters["worldLeft"] = gameManager.GetCurrentWorld() - 1;
+			s_LevelSelectionParameters["levelLeft"] = gameManager.GetCurrentLevel() - 1;
+		}
 	}
 }

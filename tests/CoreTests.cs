@@ -48,6 +48,8 @@ public class CoreTests : TestLevel
 		Assert.Equal(new Vector2(320, 384), (Vector2)Perso.transform.position);
 		Assert.False(Perso.IsHiddenInBox());
 
+		// Retry from the pause menu, the mouse resting over its next entry
+		Input.mousePosition = new Vector3(640, 504, 0);
 		PressKey(KeyCode.Escape);
 		PressKey(KeyCode.Return);
 		Scene.Run(0.6f);

@@ -69,6 +69,29 @@ public class GuiTests : TestLevel
 	}
 
 	[Fact]
+	public void ClicksAndRollOversReachOnlyTheScreenOnTop()
+	{
+		LoadLevel();
+		Post("OnAddItemToInventory", "itemName", "Inv_Newspaper");
+		PressKey(KeyCode.Escape);
+		ClickGui(Part(ScreenOf<InventoryGUI>(GUIManager.GUIType.InventoryGUI), "Cont_Bt_Obj_1"));
+		Assert.Equal(MovingObject.HiddenMode.None, Perso.GetHiddenMode());
+
+		PauseGUI pause = ScreenOf<PauseGUI>(GUIManager.GUIType.PauseGUI);
+		Transform navBar = pause.transform.Find("Cont_Menu/Cont_Txt/Cont_Txt_Up/Cont_Retry/NavBar");
+		ClickGui(Part(pause, "Cont_Menu/Cont_Txt/Cont_Txt_Down/Cont_Options"));
+		Scene.Run(0.6f);
+		ClickGui(Part(pause, "Cont_Menu/Cont_Txt/Cont_Txt_Up/Cont_Stage"));
+		Assert.False(Shown(GUIManager.GUIType.PopUpGUI));
+		Assert.Equal("Cont_Options", navBar.parent.name);
+		PressKey(KeyCode.Escape);
+		Scene.Run(0.6f);
+		Assert.Same(pause, Gui.GetShownScreens()[0]);
+		PressKey(KeyCode.Escape);
+		Assert.False(Shown(GUIManager.GUIType.PauseGUI));
+	}
+
+	[Fact]
 	public void PopUpChoicesCallTheirCallerBackAndGoBackToTheStageSelection()
 	{
 		LoadLevel();

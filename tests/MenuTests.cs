@@ -71,6 +71,25 @@ public class MenuTests : TestLevel
 	}
 
 	[Fact]
+	public void TheProgressAfterAFinishedLevelStartsFromThatLevel()
+	{
+		StaticSave.GetCurrentProfile().UnlockLevel(1, 1);
+		Application.LoadLevel("ExWorld2_Lvl2");
+		Scene.Run(0.1f);
+		Perso.transform.position = new Vector3(576, 432, 0);
+		while (!(Gui.GetShownScreens()[0] is LevelSelectionv2GUI))
+			Scene.Frame(1.0f / 60);
+
+		LevelSelectionv2GUI selection = ScreenOf<LevelSelectionv2GUI>(GUIManager.GUIType.LevelSelectionGUI);
+		Transform gary = selection.transform.Find(LEVELS + "Cont_Gary");
+		Assert.Equal("World 2", Text(selection, "Cont_Interface/Cont_SelectLevel/Cont_World/Cont_Txt/Txt_World"));
+		Assert.Equal(selection.transform.Find(LEVELS + "Cont_Level2").position.x, gary.position.x);
+		Scene.Run(3);
+		Assert.Equal(selection.transform.Find(LEVELS + "Cont_Level3").position.x, gary.position.x);
+		Assert.True(Part(selection, LEVELS + "Cont_Level3/Base_On").activeSelf);
+	}
+
+	[Fact]
 	public void TheIntroGoesThroughItsImagesThenStartsTheFirstLevelAndAsksBeforeGoingBack()
 	{
 		LoadMenus(MenuScheduler.MenuState.MainMenu);
