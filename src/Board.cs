@@ -63,7 +63,7 @@ public class Board : MonoBehaviour
 			{
 				movingObject.m_CurrentFloor = movingObject.transform.parent.parent.parent.GetComponent<Floor>();
 			}
-			movingObject.m_Grid =  GetComponentInChildren(typeof(Grid)) as Grid;
+			movingObject.m_Grid =  movingObject.m_CurrentFloor.GetComponentInChildren(typeof(Grid)) as Grid;
 			movingObject.m_Item = movingObject.GetComponent<Item>();
 			movingObject.m_VisionCone = movingObject.GetComponent<VisionCone>();
 			movingObject.m_TimeManager = timeManger;

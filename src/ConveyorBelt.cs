@@ -1,8 +1,10 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// A conveyor belt: moves the objects put on it along its direction, backwards when reversed, not at all when off.
+/// <para> Its initial state is the one it has at the level's first save, once its switch has set it. </para>
 /// </summary>
 [AddComponentMenu("Scripts/Level Structure/ConveyorBelt")]
 public class ConveyorBelt : MonoBehaviour, IStateObject
@@ -16,7 +18,7 @@ public class ConveyorBelt : MonoBehaviour, IStateObject
 	public TimeManager m_TimeManager;
 
 	private ConveyorBeltState m_State = ConveyorBeltState.Normal;
-	private ConveyorBeltState m_InitialState;
+	private ConveyorBeltState? m_InitialState;
 	private ConveyorBeltState m_PreviousState;
 	private List<GameObject> m_Objects = new List<GameObject>();
 
@@ -59,23 +61,25 @@ public class ConveyorBelt : MonoBehaviour, IStateObject
 
 	public void AddObject(GameObject obj)
 	{
+		obj.transform.position = transform.position;
 		m_Objects.Add(obj);
 	}
 
 	public void SaveInitialState()
 	{
 		m_DynamicSave.AddStateObject(this);
-		m_InitialState = m_State;
 	}
 
 	public void SaveState(Vector3 playerPos, Vector3 cameraPos)
 	{
+		if (m_InitialState == null)
+			m_InitialState = m_State;
 		m_PreviousState = m_State;
 	}
 
 	public void ResetToInitialState()
 	{
-		m_State = m_InitialState;
+		m_State = m_InitialState.Value;
 		ClearObjects();
 	}
 
@@ -87,8 +91,16 @@ public class ConveyorBelt : MonoBehaviour, IStateObject
 
 	private void ClearObjects()
 	{
+		m_Objects.RemoveAll(obj => obj == null);
 		foreach (GameObject obj in m_Objects)
+		{
+			MovingObject movingObject = obj.GetComponent<MovingObject>();
+			m_DynamicSave.RemoveStateObject(movingObject);
+			Hashtable data = new Hashtable();
+			data.Add("object", movingObject);
+			NotificationCenter.DefaultCenter.PostNotification(this, "OnMovingObjectRemoved", data);
 			Destroy(obj);
+		}
 		m_Objects.Clear();
 	}
 }

@@ -105,7 +105,7 @@ public class Grid : MonoBehaviour, IInputListener, IStateObject
 		return true;
 	}
 
-	/// <summary>Shortest path over free points (8 directions, no corner cutting), or null</summary>
+	/// <summary>Shortest path over free points (8 directions, no corner cutting), or null; at least two points, the start cell twice when it is the end</summary>
 	public GridPath ComputePathFinding(Vector2 start, Vector2 end)
 	{
 		int width = m_TileMap.width;
@@ -150,6 +150,8 @@ public class Grid : MonoBehaviour, IInputListener, IStateObject
 		for (int index = endIndex; index != startIndex; index = previous[index])
 			points.Insert(0, new Vector2(index % width, index / width));
 		points.Insert(0, start);
+		if (points.Count == 1)
+			points.Add(end);
 		return new GridPath(points);
 	}
 

@@ -2,6 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game's sounds on the object's AudioSource at the saved FX volume, none while FX are off.
+/// <para> A sound played once leaves a looping one playing: it goes on another AudioSource of the object. </para>
 /// </summary>
 public static class SoundHelper
 {
@@ -43,6 +44,8 @@ public static class SoundHelper
 		if (StaticSave.GetFXOn() == 0)
 			return null;
 		AudioSource source = owner.GetComponent<AudioSource>();
+		if (!loop)
+			source = System.Array.Find(owner.GetComponents<AudioSource>(), other => !other.loop || !other.isPlaying);
 		if (source == null)
 			source = owner.gameObject.AddComponent<AudioSource>();
 		source.clip = new AudioClip(sound.ToString());

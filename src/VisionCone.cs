@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The sight of a character: the player seen in range and in the angle of its facing, not through
 /// occluders and not hidden, makes it suspicious; seen too long, it is game over; lost before, the suspicion ends.
+/// <para> A character knocked out or killed sees nothing. </para>
 /// </summary>
 [AddComponentMenu("Scripts/Characters/VisionCone")]
 public class VisionCone : MonoBehaviour
@@ -72,7 +73,9 @@ public class VisionCone : MonoBehaviour
 	{
 		if (m_Player.m_CurrentFloor != m_MovingObject.m_CurrentFloor || m_Player.GetHiddenMode() != MovingObject.HiddenMode.None)
 			return false;
-		if (m_SecurityAgent != null && m_SecurityAgent.IsDizzy())
+		KnockOut knockOut = GetComponent<KnockOut>();
+		CyborgScientist scientist = GetComponent<CyborgScientist>();
+		if ((knockOut != null && knockOut.IsDizzy()) || (scientist != null && scientist.IsKilled()))
 			return false;
 
 		Vector3 position = transform.position;

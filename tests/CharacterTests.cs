@@ -22,6 +22,7 @@ public class MessageRecorder : MonoBehaviour
 	void OnServerDestroyed() { m_Messages.Add("OnServerDestroyed"); }
 	void OnActivateSmoke() { m_Messages.Add("OnActivateSmoke"); }
 	void OnDeActivateSmoke() { m_Messages.Add("OnDeActivateSmoke"); }
+	void OnMovingObjectRemoved() { m_Messages.Add("OnMovingObjectRemoved"); }
 }
 
 public class CharacterTests : TestLevel
@@ -56,13 +57,19 @@ public class CharacterTests : TestLevel
 		Assert.True(highest >= 7 * 32, "the path goes round the wall at column 6");
 		Assert.Equal("Stand-01_000", Clip(Perso));
 		Assert.True(GameObject.Find("Cursor") == null);
+
+		ClickWorld(Perso.transform.position);
+		Scene.Run(0.5f);
+		Assert.Equal(new Vector2(10, 2), Cell(Perso));
+		Assert.Equal("Stand-01_000", Clip(Perso));
 	}
 
 	[Fact]
 	public void AClickOnAWallOrOnAnotherFloorDoesNotMovePerso()
 	{
 		Floor other = null;
-		LoadLevel(floor => other = SecondFloor(floor));
+		LoadLevel(floor => AddPNJ(other = SecondFloor(floor), "Guard", new Vector3(192, 128, 0)));
+		Assert.Same(other.GetComponentInChildren<Grid>(), Find<MovingObject>("Guard").GetGrid());
 
 		// (6, 2) is a wall of the player's floor and free on the other floor
 		ClickWorld(new Vector3(192, 64, 0));
@@ -178,6 +185,11 @@ public class CharacterTests : TestLevel
 		guard.HitByBook();
 		Scene.Run(1);
 
+		// In front of the dizzy guard, long enough for a game over
+		Perso.transform.position = new Vector3(544, 128, 0);
+		Scene.Run(1.5f);
+		Assert.Equal(new Vector2(544, 128), (Vector2)Perso.transform.position);
+
 		Post("OnGameOver");
 		Assert.True(guard.GetComponent<KnockOut>().IsDizzy());
 		Assert.Equal(new Vector2(544, 160), (Vector2)guard.transform.position);
@@ -226,6 +238,7 @@ public class CharacterTests : TestLevel
 
 		guard.MoveToToilet(path(17));
 		Scene.Run(2);
+		Assert.Equal("Sit-000-looking_000", Clip(guard));
 		guard.MoveToElectricalPanel(path(15));
 		Scene.Run(2);
 		Assert.Equal("Action_180", Clip(guard));
@@ -235,6 +248,18 @@ public class CharacterTests : TestLevel
 		Scene.Run(2);
 
 		Assert.Equal(new[] { "ArrivedInToilet", "ArrivedAtPanel", "GuardThere", "StartEatDonut" }, recorder.m_Messages);
+	}
+
+	[Fact]
+	public void ALoadedCarrierPushesItsBoxTheWayItWalks()
+	{
+		LoadLevel(floor => AddPNJ(floor, "Carrier", new Vector3(512, 64, 0)).AddComponent<BoxCarrier>());
+		MovingObject carrier = Find<MovingObject>("Carrier");
+		NotificationCenter.DefaultCenter.PostNotification(carrier, "OnBoxLoaded");
+		carrier.Move(carrier.GetGrid().ComputePathFinding(Cell(carrier), new Vector2(17, 3)));
+		Scene.Frame(1.0f / 60);
+		Assert.Equal("Push_135", Clip(carrier));
+		Assert.Equal(-1, carrier.transform.localScale.x);
 	}
 
 	[Fact]

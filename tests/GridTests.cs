@@ -94,6 +94,9 @@ public class GridTests : TestLevel
 		Assert.Equal(new[] { "OnBreakElectricalPanel" }, recorder.m_Messages);
 		Scene.Run(1);
 		Assert.False(Find<Renderer>("Scientist").enabled);
+		Perso.transform.position = new Vector3(128, 64, 0);
+		Scene.Run(1.5f);
+		Assert.Equal(new Vector2(128, 64), (Vector2)Perso.transform.position);
 	}
 
 	[Fact]

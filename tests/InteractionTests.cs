@@ -180,9 +180,31 @@ public class InteractionTests : TestLevel
 		Assert.NotNull(bomb);
 		Assert.Equal(7, bomb.GetComponent<FallingObject>().m_ConveyorBeltID);
 		Assert.Equal("None", Slot(0).m_Name);
+		Assert.Equal(288, bomb.transform.position.y);
 		float x = bomb.transform.position.x;
 		Scene.Run(1);
 		Assert.True(bomb.transform.position.x > x + 40);
+
+		MessageRecorder recorder = Listen("OnMovingObjectRemoved");
+		Post("OnRetryLevel");
+		Assert.True(GameObject.Find("Inv_Bombe") == null);
+		Assert.Equal(new[] { "OnMovingObjectRemoved" }, recorder.m_Messages);
+	}
+
+	[Fact]
+	public void ABeltStartedBeforeItsSwitchRunsAsTheSwitchShowsAfterARetry()
+	{
+		LoadLevel(floor =>
+		{
+			ConveyorBelt conveyor = Belt(floor);
+			ConveyorBeltSwitchInteraction control = Add<ConveyorBeltSwitchInteraction>(floor, "Switch", SPOT, new Vector2(-32, -32), new Vector2(32, 32));
+			control.m_ConveyorBelt = conveyor;
+			control.m_LightNormal = Sprite(control.transform, "Light_Normal");
+			control.m_LightReversed = Sprite(control.transform, "Light_Reversed");
+			control.m_State = ConveyorBeltSwitchInteraction.SwitchState.Off;
+		});
+		Post("OnRetryLevel");
+		Assert.Equal(ConveyorBelt.ConveyorBeltState.Off, Find<ConveyorBelt>("Belt").GetState());
 	}
 
 	[Fact]
@@ -545,6 +567,7 @@ public class InteractionTests : TestLevel
 			Scene.Frame(1.0f / 60);
 			Assert.True(GameObject.Find("Screen") != null);
 			Assert.Equal(name == "Inv_Leurre", GameObject.Find("Alarm") != null);
+			Assert.Equal(name == "Inv_Leurre", System.Array.Exists(Find<SecurityScannerInteraction>("Scanner").GetComponents<AudioSource>(), source => source.loop && source.isPlaying));
 			obj.transform.position = SPOT + new Vector3(96, 0, 0);
 			Scene.Frame(1.0f / 60);
 		}
