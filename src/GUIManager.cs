@@ -113,6 +113,8 @@ public class GUIManager : MonoBehaviour, IInputListener
 
 	public bool ProcessInput()
 	{
+		if (m_FadeTimer >= 0.0f)
+			return true;
 		foreach (GUIScreen screen in GetShownScreens())
 		{
 			if (screen.gameObject.activeSelf && screen.OnInputKey())

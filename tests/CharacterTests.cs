@@ -23,6 +23,7 @@ public class MessageRecorder : MonoBehaviour
 	void OnActivateSmoke() { m_Messages.Add("OnActivateSmoke"); }
 	void OnDeActivateSmoke() { m_Messages.Add("OnDeActivateSmoke"); }
 	void OnMovingObjectRemoved() { m_Messages.Add("OnMovingObjectRemoved"); }
+	void OnRetryLevel() { m_Messages.Add("OnRetryLevel"); }
 }
 
 public class CharacterTests : TestLevel

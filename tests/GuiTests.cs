@@ -92,6 +92,26 @@ public class GuiTests : TestLevel
 	}
 
 	[Fact]
+	public void EscapeDuringTheFadeToASubScreenNeitherRetriesNorReopensThePauseMenu()
+	{
+		LoadLevel();
+		ClickWorld(new Vector3(320, 384, 0));
+		Scene.Run(3.0f);
+		Vector3 position = Perso.transform.position;
+		MessageRecorder recorder = GameObject.Find("Main").AddComponent<MessageRecorder>();
+		NotificationCenter.DefaultCenter.AddObserver(recorder, "OnRetryLevel");
+		PressKey(KeyCode.Escape);
+		PauseGUI pause = ScreenOf<PauseGUI>(GUIManager.GUIType.PauseGUI);
+		ClickGui(Part(pause, "Cont_Menu/Cont_Txt/Cont_Txt_Down/Cont_Toys"));
+		PressKey(KeyCode.Escape);
+		Scene.Run(0.6f);
+		Assert.Empty(recorder.m_Messages);
+		Assert.Equal(position, Perso.transform.position);
+		Assert.Same(ScreenOf<ToysGUI>(GUIManager.GUIType.ToyGUI), Gui.GetShownScreens()[0]);
+		Assert.Same(pause, Gui.GetShownScreens()[1]);
+	}
+
+	[Fact]
 	public void PopUpChoicesCallTheirCallerBackAndGoBackToTheStageSelection()
 	{
 		LoadLevel();
