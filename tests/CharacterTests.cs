@@ -203,8 +203,7 @@ public class CharacterTests : TestLevel
 	public void ActionAnimationsStopPersoAndGiveBackMovingInteractionsAndInventory()
 	{
 		LoadLevel();
-		MessageRecorder recorder = GameObject.Find("Main").AddComponent<MessageRecorder>();
-		NotificationCenter.DefaultCenter.AddObserver(recorder, "OnEnableInventory");
+		MessageRecorder recorder = Listen("OnEnableInventory");
 		System.Action<MovingObject>[] actions = {
 			p => p.Push(true), p => p.PlayGenericAction(90), p => p.HitTrolley(), p => p.PlayShootAnimation(270),
 			p => p.PlayHitAnimation(180), p => p.PlayBladeAnimation() };

@@ -85,8 +85,7 @@ public class GridTests : TestLevel
 		Scene.Frame(1.0f / 60);
 		Assert.Equal("Inv_Blade_On", inventory.GetItem(0).m_CurrentIcon);
 
-		MessageRecorder recorder = GameObject.Find("Main").AddComponent<MessageRecorder>();
-		NotificationCenter.DefaultCenter.AddObserver(recorder, "OnBreakElectricalPanel");
+		MessageRecorder recorder = Listen("OnBreakElectricalPanel");
 		PressKey(KeyCode.Alpha1);
 		Assert.True(Find<CyborgScientist>("Scientist").IsKilled());
 		Assert.Equal("Explose_000", Find<tk2dAnimatedSprite>("Scientist").CurrentClip.name);

@@ -98,8 +98,7 @@ public class GuiTests : TestLevel
 		ClickWorld(new Vector3(320, 384, 0));
 		Scene.Run(3.0f);
 		Vector3 position = Perso.transform.position;
-		MessageRecorder recorder = GameObject.Find("Main").AddComponent<MessageRecorder>();
-		NotificationCenter.DefaultCenter.AddObserver(recorder, "OnRetryLevel");
+		MessageRecorder recorder = Listen("OnRetryLevel");
 		PressKey(KeyCode.Escape);
 		PauseGUI pause = ScreenOf<PauseGUI>(GUIManager.GUIType.PauseGUI);
 		ClickGui(Part(pause, "Cont_Menu/Cont_Txt/Cont_Txt_Down/Cont_Toys"));
@@ -176,8 +175,7 @@ public class GuiTests : TestLevel
 	{
 		LoadLevel();
 		InventoryGUI inventory = ScreenOf<InventoryGUI>(GUIManager.GUIType.InventoryGUI);
-		MessageRecorder recorder = GameObject.Find("Main").AddComponent<MessageRecorder>();
-		NotificationCenter.DefaultCenter.AddObserver(recorder, "OnInventoryItemClicked");
+		MessageRecorder recorder = Listen("OnInventoryItemClicked");
 		Post("OnAddItemToInventory", "itemName", "Inv_Coffee");
 		Post("OnAddItemToInventory", "itemName", "Inv_Coffee");
 		Post("OnAddItemToInventory", "itemName", "Inv_Newspaper");

@@ -38,14 +38,6 @@ public class InteractionTests : TestLevel
 		Scene.Frame(1.0f / 60);
 	}
 
-	static MessageRecorder Listen(params string[] notifications)
-	{
-		MessageRecorder recorder = GameObject.Find("Main").AddComponent<MessageRecorder>();
-		foreach (string notification in notifications)
-			NotificationCenter.DefaultCenter.AddObserver(recorder, notification);
-		return recorder;
-	}
-
 	static Inventory.InventoryItem Slot(int index)
 	{
 		return GameObject.Find("Main").GetComponent<Inventory>().GetItem(index);

@@ -108,6 +108,15 @@ public abstract class TestLevel
 		return screen.transform.Find(path).GetComponentsInChildren<tk2dTextMesh>()[0].committedText;
 	}
 
+	/// <summary>A recorder on Main of the given notifications</summary>
+	protected static MessageRecorder Listen(params string[] notifications)
+	{
+		MessageRecorder recorder = GameObject.Find("Main").AddComponent<MessageRecorder>();
+		foreach (string notification in notifications)
+			NotificationCenter.DefaultCenter.AddObserver(recorder, notification);
+		return recorder;
+	}
+
 	protected static void Post(string notification, params object[] keysAndValues)
 	{
 		Hashtable data = new Hashtable();
