@@ -33,29 +33,45 @@ public static class Program
 					Print(State().Values);
 					continue;
 				case "key":
-					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+					KeyCode key;
+					if (words.Length < 2 || !Enum.TryParse(words[1], out key))
+						goto default;
+					Input.PressKey(key);
 					Scene.Frame(1.0f / 60);
 					break;
 				case "click":
-					Input.Click(new Vector3(Number(words[1]), Number(words[2]), 0));
+					float x, y;
+					if (words.Length < 3 || !Number(words[1], out x) || !Number(words[2], out y))
+						goto default;
+					Input.Click(new Vector3(x, y, 0));
 					Scene.Frame(1.0f / 60);
 					break;
 				case "clickon":
+					if (words.Length < 2)
+						goto default;
 					GameObject target = GameObject.Find(words[1]);
 					if (target == null) { Console.WriteLine("no object " + words[1]); continue; }
 					Input.Click(ScreenPoint(target));
 					Scene.Frame(1.0f / 60);
 					break;
 				case "wait":
-					Scene.Run(Number(words[1]));
+					float seconds;
+					if (words.Length < 2 || !Number(words[1], out seconds))
+						goto default;
+					Scene.Run(seconds);
 					break;
 				case "show":
+					GUIManager.GUIType type;
+					if (words.Length < 2 || !Enum.TryParse(words[1], out type))
+						goto default;
 					System.Collections.Hashtable data = new System.Collections.Hashtable();
-					data.Add("screenID", Enum.Parse(typeof(GUIManager.GUIType), words[1]));
+					data.Add("screenID", type);
 					NotificationCenter.DefaultCenter.PostNotification(null, "OnDisplayScreen", data);
 					Scene.Frame(1.0f / 60);
 					break;
 				case "load":
+					if (words.Length < 2)
+						goto default;
 					Application.LoadLevel(words[1]);
 					Scene.Frame(1.0f / 60);
 					break;
@@ -64,14 +80,15 @@ public static class Program
 					continue;
 			}
 			Dictionary<string, string> next = State();
-			Print(next.Where(pair => !state.ContainsKey(pair.Key) || state[pair.Key] != pair.Value).Select(pair => pair.Value));
+			Print(next.Where(pair => !state.ContainsKey(pair.Key) || state[pair.Key] != pair.Value).Select(pair => pair.Value)
+				.Concat(state.Keys.Where(name => !next.ContainsKey(name)).Select(name => name + " gone")));
 			state = next;
 		}
 	}
 
-	static float Number(string text)
+	static bool Number(string text, out float number)
 	{
-		return float.Parse(text, CultureInfo.InvariantCulture);
+		return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
 	}
 
 	static void Print(IEnumerable<string> lines)

@@ -139,7 +139,7 @@ public class DonutBoxInteraction : InteractionBase, IStateObject
             GUIManager.GUIType type = (GUIManager.GUIType) notif.data["screenID"];
             if (type == GUIManager.GUIType.ObjectObtentionGUI)
             {
-                if ((this.m_DialogID != 0) && !this.m_WasActivated)
+                if ((this.m_DialogID > 0) && !this.m_WasActivated)
                 {
                     Hashtable notif2 = new Hashtable();
                     notif2.Add("dialogID", this.m_DialogID);

@@ -179,7 +179,10 @@ public class FallInteraction : InteractionBase, IStateObject
     {
         m_Broken = false;
         renderer.enabled = true;
-        m_BrokenVersion.renderer.enabled = false;
+        if (m_BrokenVersion != null)
+        {
+            m_BrokenVersion.renderer.enabled = false;
+        }
         m_QuestionIcon.gameObject.SetActive(false);
         m_FallTimer = -1.0f;
         m_IsActive = false;
@@ -194,7 +197,7 @@ public class FallInteraction : InteractionBase, IStateObject
             renderer.enabled = false;
             m_BrokenVersion.renderer.enabled = true;
         }
-        else
+        else if (m_BrokenVersion != null)
         {
             renderer.enabled = true;
             m_BrokenVersion.renderer.enabled = false;

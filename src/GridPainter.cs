@@ -40,6 +40,8 @@ public class GridPainter : MonoBehaviour
 				for (int y = 0; y < m_SizeY; ++y)
 				{
 					int index = m_Values.IndexOf(m_Grid.m_DefaultGrid[y * m_SizeX + x]);
+					if (index < 0)
+						continue;
 					Gizmos.color = m_Colors[index];
 					pos.x = x * 32;
 					pos.y = y * 32;

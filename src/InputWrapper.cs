@@ -107,7 +107,7 @@ public class InputWrapper : MonoBehaviour {
 	
 	public bool GetMouseClic()
 	{
-		return Input.GetMouseButtonUp(0);
+		return m_MouseClic || (Input.touchCount == 0 && Input.GetMouseButtonUp(0));
 	}
 	
 	public bool GetMouseStopClic()

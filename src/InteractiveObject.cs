@@ -49,10 +49,10 @@ public class InteractiveObject : MonoBehaviour
             m_InteractionManager = (InteractionManager)FindObjectOfType(typeof(InteractionManager));
         }
 
-        if(m_Floor == null && transform.parent != null)
+        if(m_Floor == null && transform.parent != null && transform.parent.parent != null)
             m_Floor = transform.parent.parent.GetComponent<Floor>();
 
-        if (m_Floor == null && transform.parent != null)
+        if (m_Floor == null && transform.parent != null && transform.parent.parent != null && transform.parent.parent.parent != null)
             m_Floor = transform.parent.parent.parent.GetComponent<Floor>();
 
         if (m_Item == null)

@@ -135,7 +135,7 @@ public class LevelSelectionv2GUI : GUIScreen
 			m_ContGary.position = pos;
 
             // Si on est en mode progression et que je deplacement est termin√©
-            if (m_ProgressAnim)
+            if (m_ProgressAnim && m_TargetPosition == Vector3.zero)
             {
                 for (int i = 0; i < m_SpecialButtons.Length; ++i)
                 {
@@ -675,7 +675,7 @@ public class LevelSelectionv2GUI : GUIScreen
      */
     private void OnGoBackToMainMenu()
     {
-        m_IsActive = true;
+        m_IsActive = false;
         m_Fading = true;
         m_LaunchLevel = false;
 

@@ -608,7 +608,7 @@ public class MovingObject : MonoBehaviour, IStateObject
 		}
 
 		// If we receive the suspicious while we were surprised, do not update the animations, only disable the surprised
-		if (m_ProjectileHitTimer == -1 && m_VerificationTimer == -1)
+		if (m_ProjectileHitTimer == -1 && m_VerificationTimer == -1 && !m_IsSurprised)
 		{
 			m_AngleBeforeStop = m_CurrentAngle;
 			m_AnimBeforeStop = m_Animation.CurrentClip.name;

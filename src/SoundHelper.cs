@@ -48,7 +48,7 @@ public static class SoundHelper
 			source = System.Array.Find(owner.GetComponents<AudioSource>(), other => !other.loop || !other.isPlaying);
 		if (source == null)
 			source = owner.gameObject.AddComponent<AudioSource>();
-		source.clip = new AudioClip(sound.ToString());
+		source.clip = (AudioClip)Resources.Load("Sounds/" + sound, typeof(AudioClip));
 		source.loop = loop;
 		source.volume = StaticSave.GetFXVolume();
 		source.Play();

@@ -176,6 +176,7 @@ public class TrolleyInteraction : InteractionBase, IStateObject
 		}
 
 		m_IsActive = true;
+		m_Player = obj;
 		
 		m_ActivateInteractionIcon.Activate();
 		
@@ -273,6 +274,10 @@ public class TrolleyInteraction : InteractionBase, IStateObject
 	
 	public void ResetToInitialState()
 	{
+		Vector3 position = m_MovingTrolleys[m_WeightCount].transform.position;
+		position.x = m_OriginalPosition.x;
+		m_MovingTrolleys[m_WeightCount].transform.position = position;
+		
 		m_WeightCount = 0;
 		m_IsMoving = false;
 		
@@ -284,6 +289,10 @@ public class TrolleyInteraction : InteractionBase, IStateObject
 	
 	public void ResetToPreviousState()
 	{
+		Vector3 position = m_MovingTrolleys[m_WeightCount].transform.position;
+		position.x = m_OriginalPosition.x;
+		m_MovingTrolleys[m_WeightCount].transform.position = position;
+		
 		m_WeightCount = m_PreviousState.m_WeightCount;
 		m_IsMoving = false;
 		

@@ -127,7 +127,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public AudioClip(string name) { this.name = name; }
     }
 
     /// <summary>Records what it is asked to play.</summary>

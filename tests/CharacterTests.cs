@@ -150,6 +150,27 @@ public class CharacterTests : TestLevel
 	}
 
 	[Fact]
+	public void ACharacterSurprisedInTheDarkThatGetsSuspiciousWalksOnOnceTheLightIsBack()
+	{
+		LoadLevel(floor => AddPNJ(floor, "Employee", new Vector3(64, 224, 0)));
+		MovingObject employee = Find<MovingObject>("Employee");
+		Post("OnInventoryItemClicked", "itemName", "Inv_Newspaper");
+		Scene.Frame(1.0f / 60);
+		employee.CutsceneMoveCharacter(new Vector3(64, 160, 0), "EmployeeThere");
+		Scene.Frame(1.0f / 60);
+		Post("OnActivateDarkness");
+		Assert.Equal("Stand_000", Clip(employee));
+
+		Post("OnInventoryItemClicked", "itemName", "Inv_Newspaper");
+		Scene.Frame(1.0f / 60);
+		Assert.True(employee.GetComponent<VisionCone>().IsSuspicious());
+		Post("OnInventoryItemClicked", "itemName", "Inv_Newspaper");
+		Scene.Frame(1.0f / 60);
+		Post("OnDeActivateDarkness");
+		Assert.Equal("Walk_000", Clip(employee));
+	}
+
+	[Fact]
 	public void ProjectileAndBookHitsStopTheCharacterUntilItRecovers()
 	{
 		LoadLevel(floor => AddPNJ(floor, "Guard", new Vector3(512, 64, 0)));

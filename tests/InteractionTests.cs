@@ -305,6 +305,13 @@ public class InteractionTests : TestLevel
 		PressKey(KeyCode.Return);
 		Assert.Equal("Inv_Donut", Slot(0).m_Name);
 		Assert.Equal("None", Slot(1).m_Name);
+
+		// Left with no dialog, its default ID, the box gives its object as well
+		Find<DonutBoxInteraction>("Inv_Donut").m_DialogID = -1;
+		Enter(SPOT);
+		PressKey(KeyCode.E);
+		PressKey(KeyCode.Return);
+		Assert.Equal(2, Slot(0).m_Count);
 	}
 
 	[Fact]
@@ -427,6 +434,12 @@ public class InteractionTests : TestLevel
 		Scene.Frame(1.0f / 60);
 		Post("OnGameOver");
 		Assert.False(broken.enabled);
+
+		// A pipe left with no broken version (Start only warns) is put back too
+		fall.m_BrokenVersion = null;
+		Post("OnGameOver");
+		Post("OnRetryLevel");
+		Assert.True(fall.renderer.enabled);
 	}
 
 	[Fact]
@@ -624,7 +637,11 @@ public class InteractionTests : TestLevel
 		Post("OnAddItemToInventory", "itemName", "Inv_Weight");
 		Post("OnAddItemToInventory", "itemName", "Inv_Weight");
 		Post("OnAddItemToInventory", "itemName", "Inv_Weight");
+		// Perso comes in while the interactions are off: the trolley takes him once they are back
+		Post("OnDisableInteractions");
 		Enter(SPOT + new Vector3(16, 0, 0));
+		Post("OnEnableInteractions");
+		Scene.Frame(1.0f / 60);
 		for (int i = 0; i < 3; ++i)
 		{
 			Post("OnInventoryItemClicked", "itemName", "Inv_Weight");
