@@ -87,7 +87,7 @@ public class BladeLauncher {
             if (scientist == null || scientist.IsKilled())
                 continue;
 
-			Vector3 objPosition = (Vector3) obj.position;
+			Vector3 objPosition = obj.position;
 			objPosition.z = 0;
 			
 			float sqrMagnitude = (objPosition - position).sqrMagnitude;
@@ -100,13 +100,13 @@ public class BladeLauncher {
 
 		foreach (Transform elObject in m_ElectricalObjects)
 		{
-			Vector3 objPosition = (Vector3)elObject.renderer.bounds.center;
+			Vector3 objPosition = elObject.renderer.bounds.center;
 			objPosition.z = 0;
 			float sqrMagnitude = (objPosition - position).sqrMagnitude;
 			
 			if (sqrMagnitude <= GameParameters.Params.m_CSBladeRadius * GameParameters.Params.m_CSBladeRadius)
 			{
-				InteractionBase interaction = elObject.GetComponent<InteractionBase>() as InteractionBase;
+				InteractionBase interaction = elObject.GetComponent<InteractionBase>();
 				interaction.Activate(true, true);
 			}
 		}

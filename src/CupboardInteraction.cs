@@ -124,7 +124,7 @@ public class CupboardInteraction : InteractionBase, IStateObject
         {
             return component.GetInteractivePoint();
         }
-        return (Vector2) base.transform.position;
+        return base.transform.position;
     }
 
     public override void OnEnter(MovingObject obj)

@@ -110,7 +110,7 @@ public class DistributorInteraction : InteractionBase, IStateObject
 
     public override Vector2 GetActualInteractivePoint()
     {
-        return (Vector2) base.transform.position;
+        return base.transform.position;
     }
 
     public override void OnEnter(MovingObject obj)

@@ -58,7 +58,7 @@ public class DoorInteraction : InteractionBase, IStateObject
 
     public override Vector2 GetActualInteractivePoint()
     {
-        return (Vector2) base.transform.position;
+        return base.transform.position;
     }
 
     public override bool IsInteractiveWithPNJ()

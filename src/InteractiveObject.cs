@@ -252,7 +252,7 @@ public class InteractiveObject : MonoBehaviour
         m_InteractiveZoneMax -= (Vector2)difference;
         m_InteractivePoint -= (Vector2)difference;
         transform.position = pos;
-        Item item = (Item)GetComponent<Item>();
+        Item item = GetComponent<Item>();
         item.ChangeHeight(0);
     }
 

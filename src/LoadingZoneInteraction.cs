@@ -34,7 +34,7 @@ public class LoadingZoneInteraction : InteractionBase, IStateObject
 
 
         NotificationCenter.DefaultCenter.PostNotification(this, "OnPlayerStopped");
-        Item item = (Item)m_Player.GetComponent<Item>();
+        Item item = m_Player.GetComponent<Item>();
         item.ChangeHeight(0);
 
         m_Player.SetHiddenMode(MovingObject.HiddenMode.LoadingZone);

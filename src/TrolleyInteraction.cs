@@ -83,12 +83,12 @@ public class TrolleyInteraction : InteractionBase, IStateObject
 			}
 			else
 			{
-				float originalDistance = (float) m_OriginalPosition.x - m_Window.GetCollisionPoint().x;
-				float currentDistance = (float) m_MovingTrolleys[m_WeightCount].transform.position.x - m_Window.GetCollisionPoint().x;
+				float originalDistance = m_OriginalPosition.x - m_Window.GetCollisionPoint().x;
+				float currentDistance = m_MovingTrolleys[m_WeightCount].transform.position.x - m_Window.GetCollisionPoint().x;
 				float actualSpeed = ((2.0f - (currentDistance / originalDistance)) * m_Speed) / 3.0f;
 				
 				moveIncrement = actualSpeed * m_TimeManager.GetSmoothDeltaTime();
-				float distaneToBase = (float) m_OriginalPosition.x - m_MovingTrolleys[m_WeightCount].transform.position.x;
+				float distaneToBase = m_OriginalPosition.x - m_MovingTrolleys[m_WeightCount].transform.position.x;
 				
 				if (moveIncrement >= distaneToBase)
 				{
