@@ -84,9 +84,9 @@ public class ConveyorBeltObjectInteraction : InteractionBase, IStateObject
 			
 			for(int i = 0; i < m_ObjectNames.Length; i++)
 			{
-				Hashtable hashtable = new Hashtable();
-				hashtable.Add("itemName", m_ObjectNames[i]);
-				NotificationCenter.DefaultCenter.PostNotification(this, "OnActivateInventoryItem", hashtable);
+				Hashtable data = new Hashtable();
+				data.Add("itemName", m_ObjectNames[i]);
+				NotificationCenter.DefaultCenter.PostNotification(this, "OnActivateInventoryItem", data);
 			}
 		}
 	}
@@ -102,9 +102,9 @@ public class ConveyorBeltObjectInteraction : InteractionBase, IStateObject
 			m_IsActive = false;
 			for(int i = 0; i < m_ObjectNames.Length; i++)
 			{
-				Hashtable hashtable = new Hashtable();
-				hashtable.Add("itemName", m_ObjectNames[i]);
-				NotificationCenter.DefaultCenter.PostNotification(this, "OnDeactivateInventoryItem", hashtable);
+				Hashtable data = new Hashtable();
+				data.Add("itemName", m_ObjectNames[i]);
+				NotificationCenter.DefaultCenter.PostNotification(this, "OnDeactivateInventoryItem", data);
 			}
 		}
 	}
@@ -121,9 +121,9 @@ public class ConveyorBeltObjectInteraction : InteractionBase, IStateObject
 			m_Player = obj;
 			for(int i = 0; i < m_ObjectNames.Length; i++)
 			{
-				Hashtable hashtable = new Hashtable();
-				hashtable.Add("itemName", m_ObjectNames[i]);
-				NotificationCenter.DefaultCenter.PostNotification(this, "OnActivateInventoryItem", hashtable);
+				Hashtable data = new Hashtable();
+				data.Add("itemName", m_ObjectNames[i]);
+				NotificationCenter.DefaultCenter.PostNotification(this, "OnActivateInventoryItem", data);
 			}
 		}
 	}
@@ -177,11 +177,11 @@ public class ConveyorBeltObjectInteraction : InteractionBase, IStateObject
 				falling.m_ConveyorBeltID = m_ConveyorBelt.m_ID;
 				falling.m_DynamicSave = m_DynamicSave;
 			}
-			Hashtable hashtable = new Hashtable();
-			hashtable.Add("itemName", m_ItemToCreate);
-			NotificationCenter.DefaultCenter.PostNotification(this, "OnRemoveItemFromInventory", hashtable);
-			hashtable.Add("object", instance.GetComponent<MovingObject>());
-			NotificationCenter.DefaultCenter.PostNotification(this, "OnMovingObjectCreated", hashtable);
+			Hashtable data = new Hashtable();
+			data.Add("itemName", m_ItemToCreate);
+			NotificationCenter.DefaultCenter.PostNotification(this, "OnRemoveItemFromInventory", data);
+			data.Add("object", instance.GetComponent<MovingObject>());
+			NotificationCenter.DefaultCenter.PostNotification(this, "OnMovingObjectCreated", data);
 			m_ItemToCreate = "None";
 		}
 	}

@@ -29,8 +29,8 @@ public class CupboardInteraction : InteractionBase, IStateObject
         this.m_ActivateInteractionIcon.Initialize(base.gameObject, this.m_IconPosition);
         this.m_DeActivateInteractionIcon = this.m_IconLoader.InstantiateIcon("Pop_Getout").GetComponent<IconAction>();
         this.m_DeActivateInteractionIcon.Initialize(base.gameObject, this.m_IconPosition);
-        string name = this.m_AnimatedSprite.anim.clips[this.m_AnimatedSprite.clipId].name;
-        string[] nameParts = name.Split(new char[] { '_' });
+        string clipName = this.m_AnimatedSprite.anim.clips[this.m_AnimatedSprite.clipId].name;
+        string[] nameParts = clipName.Split(new char[] { '_' });
         if (nameParts.Length == 0)
         {
             UnityEngine.Debug.LogError("Bad Cupboard anim name!!!");
@@ -52,17 +52,17 @@ public class CupboardInteraction : InteractionBase, IStateObject
     {
         GameObject player = GameObject.Find("Perso");
         this.m_OldPlayerPosition = player.transform.position;
-        InteractiveObject component = base.GetComponent<InteractiveObject>();
-        player.transform.position = component.GetInteractivePoint();
+        InteractiveObject interactiveObject = base.GetComponent<InteractiveObject>();
+        player.transform.position = interactiveObject.GetInteractivePoint();
         MovingObject movingObject = player.GetComponent(typeof(MovingObject)) as MovingObject;
         movingObject.DisableMovingAbility();
         movingObject.Hide(MovingObject.HiddenMode.Cupboard);
         this.m_PlayerIn = true;
         this.m_ActivateInteractionIcon.Click();
         player.renderer.enabled = false;
-        Hashtable hashtable = new Hashtable();
-        hashtable.Add("screenID", GUIManager.GUIType.InventoryGUI);
-        NotificationCenter.DefaultCenter.PostNotification(this, "OnDeActivateScreen", hashtable);
+        Hashtable data = new Hashtable();
+        data.Add("screenID", GUIManager.GUIType.InventoryGUI);
+        NotificationCenter.DefaultCenter.PostNotification(this, "OnDeActivateScreen", data);
         if (this.m_AnimatedSprite != null)
         {
             base.renderer.enabled = false;
@@ -71,17 +71,17 @@ public class CupboardInteraction : InteractionBase, IStateObject
             this.m_AnimatedSprite.animationCompleteDelegate = new tk2dAnimatedSprite.AnimationCompleteDelegate(this.PlayerIn);
         }
         NotificationCenter.DefaultCenter.PostNotification(this, "OnDisableInteractions");
-        NotificationCenter.DefaultCenter.PostNotification(this, "OnDisableInventory", hashtable);
+        NotificationCenter.DefaultCenter.PostNotification(this, "OnDisableInventory", data);
         SoundHelper.PlayFXSound(this, SoundType.FXSoundType.FX_IG_CUPBOARD_IN, false);
     }
 
     public void PlayerIn(tk2dAnimatedSprite sprite, int clipId)
     {
-        GameObject playerTransform = GameObject.Find("Perso");
+        GameObject player = GameObject.Find("Perso");
         this.m_DeActivateInteractionIcon.Activate();
         NotificationCenter.DefaultCenter.PostNotification(this, "OnActivateFog");
         Hashtable notif = new Hashtable();
-        notif.Add("playerTransform", playerTransform.transform);
+        notif.Add("playerTransform", player.transform);
         NotificationCenter.DefaultCenter.PostNotification(this, "OnCameraLock", notif);
     }
 
@@ -119,10 +119,10 @@ public class CupboardInteraction : InteractionBase, IStateObject
 
     public override Vector2 GetActualInteractivePoint()
     {
-        InteractiveObject component = base.GetComponent<InteractiveObject>();
-        if (component != null)
+        InteractiveObject interactiveObject = base.GetComponent<InteractiveObject>();
+        if (interactiveObject != null)
         {
-            return component.GetInteractivePoint();
+            return interactiveObject.GetInteractivePoint();
         }
         return base.transform.position;
     }

@@ -121,13 +121,13 @@ public class DonutBoxInteraction : InteractionBase, IStateObject
 
     private void OnDialogFinished(NotificationCenter.Notification notif)
     {
-        int item = (int) notif.data["dialogID"];
-        if (this.m_DialogID == item)
+        int dialogID = (int) notif.data["dialogID"];
+        if (this.m_DialogID == dialogID)
         {
             NotificationCenter.DefaultCenter.PostNotification(this, "OnUnPauseGame");
-            Hashtable notif2 = new Hashtable();
-            notif2.Add("itemName", this.m_ObjectName);
-            NotificationCenter.DefaultCenter.PostNotification(this, "OnAddItemToInventory", notif2);
+            Hashtable data = new Hashtable();
+            data.Add("itemName", this.m_ObjectName);
+            NotificationCenter.DefaultCenter.PostNotification(this, "OnAddItemToInventory", data);
             this.m_IsClicked = false;
         }
     }
@@ -141,17 +141,17 @@ public class DonutBoxInteraction : InteractionBase, IStateObject
             {
                 if ((this.m_DialogID > 0) && !this.m_WasActivated)
                 {
-                    Hashtable notif2 = new Hashtable();
-                    notif2.Add("dialogID", this.m_DialogID);
-                    NotificationCenter.DefaultCenter.PostNotification(this, "OnActivateDialog", notif2);
+                    Hashtable data = new Hashtable();
+                    data.Add("dialogID", this.m_DialogID);
+                    NotificationCenter.DefaultCenter.PostNotification(this, "OnActivateDialog", data);
                     this.m_WasActivated = true;
                 }
                 else
                 {
                     NotificationCenter.DefaultCenter.PostNotification(this, "OnUnPauseGame");
-                    Hashtable notif3 = new Hashtable();
-                    notif3.Add("itemName", this.m_ObjectName);
-                    NotificationCenter.DefaultCenter.PostNotification(this, "OnAddItemToInventory", notif3);
+                    Hashtable data = new Hashtable();
+                    data.Add("itemName", this.m_ObjectName);
+                    NotificationCenter.DefaultCenter.PostNotification(this, "OnAddItemToInventory", data);
                     this.m_IsActive = false;
                     this.m_IsClicked = false;
                 }
@@ -163,8 +163,8 @@ public class DonutBoxInteraction : InteractionBase, IStateObject
     {
         if (this.m_IsEnabled && this.m_IsActive)
         {
-            string str = (string) notif.data["itemName"];
-            if (str == "Inv_Laxative")
+            string itemName = (string) notif.data["itemName"];
+            if (itemName == "Inv_Laxative")
             {
                 this.m_ActionLaunched = true;
                 Vector3 center = base.renderer.bounds.center;

@@ -139,9 +139,9 @@ public class SecurityDoorInteraction : InteractionBase, IStateObject
 		if (m_Cutscene)
 		{
 			m_Cutscene = false;
-			Hashtable data2 = new Hashtable();
-			data2.Add("event", m_CutsceneEvent);
-			NotificationCenter.DefaultCenter.PostNotification(this, "OnCutsceneEvent", data2);
+			Hashtable data = new Hashtable();
+			data.Add("event", m_CutsceneEvent);
+			NotificationCenter.DefaultCenter.PostNotification(this, "OnCutsceneEvent", data);
 		}
 	}
 	
