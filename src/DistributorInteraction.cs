@@ -219,10 +219,10 @@ public class DistributorInteraction : InteractionBase, IStateObject
         this.m_Pushing = false;
         this.m_IsActive = false;
         base.animation.Stop();
-        Vector3 push = new Vector3(32f, 0f, 0f);
+        Vector3 push = new Vector3(Grid.CELL_SIZE, 0f, 0f);
         if (!this.m_LeftSide)
         {
-            push.x = -32f;
+            push.x = -Grid.CELL_SIZE;
         }
         this.Push(push);
     }

@@ -43,8 +43,8 @@ public class GridPainter : MonoBehaviour
 					if (index < 0)
 						continue;
 					Gizmos.color = m_Colors[index];
-					pos.x = x * 32;
-					pos.y = y * 32;
+					pos.x = x * Grid.CELL_SIZE;
+					pos.y = y * Grid.CELL_SIZE;
 					Gizmos.DrawCube(pos, size);
 				}
 			}

@@ -38,7 +38,7 @@ public class InteractionManager : MonoBehaviour, IInputListener
 
     public int GetPriority()
     {
-        return 2;
+        return (int)InputScheduler.InputPriority.InteractionManagerPriority;
     }
 
     public void Register()
@@ -165,7 +165,7 @@ public class InteractionManager : MonoBehaviour, IInputListener
             GridPath path = grid.ComputePathFinding(grid.WorldToGrid(m_Player.transform.position), destination);
             if (path != null)
             {
-                path.Add(position / 32.0f);
+                path.Add(position / Grid.CELL_SIZE);
                 path.Optimize(grid);
                 grid.ShowCursor(new Vector3(position.x, position.y, 0));
                 m_Player.Move(path);

@@ -17,13 +17,13 @@ public class LevelSelectionv2GUI : GUIScreen
 
     private bool m_AutoMovement = false;
 
-    private int m_LevelCount = 5;
+    private int m_LevelCount = Profile.LEVELS_PER_WORLD;
 
     public float m_GarySpeed = 300.0f;
     private Vector3 m_TargetPosition = Vector3.zero;
 
     // Components
-    private Transform[] m_Levels = new Transform[5];
+    private Transform[] m_Levels = new Transform[Profile.LEVELS_PER_WORLD];
     private Transform m_ContGary = null;
 
     private Transform m_ContToy = null;
@@ -56,7 +56,7 @@ public class LevelSelectionv2GUI : GUIScreen
 
     public override void Awake()
     {
-        for (int i = 0; i < 5; ++i )
+        for (int i = 0; i < Profile.LEVELS_PER_WORLD; ++i )
         {
             m_Levels[i] = transform.FindChild("Cont_Interface/Cont_SelectLevel/Cont_Levels/Cont_Level" + (i + 1));
         }
@@ -92,7 +92,7 @@ public class LevelSelectionv2GUI : GUIScreen
         m_SpecialButtons = GetComponentsInChildren<GUISpecialButton>();
 
         m_InAppPurchase = (InAppPurchase)FindObjectOfType(typeof(InAppPurchase));
-        m_LevelCount = 5;
+        m_LevelCount = Profile.LEVELS_PER_WORLD;
 
         base.Awake();
     }
@@ -177,7 +177,7 @@ public class LevelSelectionv2GUI : GUIScreen
             m_Bar3.SetActive(true);
             m_Bar4.SetActive(true);
 
-            m_LevelCount = 5;
+            m_LevelCount = Profile.LEVELS_PER_WORLD;
         }
 
 		// R√©initialisation des param√®tres de d√©placement
@@ -526,7 +526,7 @@ public class LevelSelectionv2GUI : GUIScreen
 
     void ComputeLevelLocking()
     {
-        for (int i = 0; i < 5; ++i )
+        for (int i = 0; i < Profile.LEVELS_PER_WORLD; ++i )
         {
             GameObject firstLevel = m_Levels[i].Find("Base_Off").gameObject;
             GameObject secondLevel = m_Levels[i].Find("Base_On").gameObject;

@@ -1804,7 +1804,7 @@ public class MovingObject : MonoBehaviour, IStateObject
 		
 		Vector2 targetGridPos = m_Grid.WorldToGrid(m_CutsceneTarget);
 		GridPath gridPath = m_Grid.ComputePathFinding(myPosition, targetGridPos);
-		gridPath.Add(new Vector2(m_CutsceneTarget.x / 32.0f, m_CutsceneTarget.y / 32.0f));
+		gridPath.Add(new Vector2(m_CutsceneTarget.x / Grid.CELL_SIZE, m_CutsceneTarget.y / Grid.CELL_SIZE));
 		
 		gridPath.Optimize(m_Grid);
 		

@@ -4,13 +4,13 @@ using System.Collections;
 public class SecretsGUI : GUIScreen
 {
 	int m_CurrentWorld;
-	GameObject[] m_Secrets = new GameObject[4];
+	GameObject[] m_Secrets = new GameObject[Profile.WORLD_COUNT];
 	GameObject m_NullSecret;
 	GameObject m_ContWorld;
 
 	public override void Awake()
 	{
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < Profile.WORLD_COUNT; ++i)
 		{
 			m_Secrets[i] = transform.FindChild("Cont_secrets/Cont_0" + (i + 1)).gameObject;
 		}
@@ -86,7 +86,7 @@ public class SecretsGUI : GUIScreen
 	void
 	HideAllSecrets()
 	{
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < Profile.WORLD_COUNT; ++i)
 		{
 			m_Secrets[i].SetActive(false);
 		}
