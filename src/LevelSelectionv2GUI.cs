@@ -134,7 +134,7 @@ public class LevelSelectionv2GUI : GUIScreen
 			
 			m_ContGary.position = pos;
 
-            // Si on est en mode progression et que je deplacement est termin√©
+            // Si on est en mode progression et que je deplacement est terminé
             if (m_ProgressAnim && m_TargetPosition == Vector3.zero)
             {
                 for (int i = 0; i < m_SpecialButtons.Length; ++i)
@@ -180,13 +180,13 @@ public class LevelSelectionv2GUI : GUIScreen
             m_LevelCount = Profile.LEVELS_PER_WORLD;
         }
 
-		// R√©initialisation des param√®tres de d√©placement
+		// Réinitialisation des paramètres de déplacement
 		m_TargetPosition = Vector3.zero;
         m_AutoMovement = false;
 
         if (m_ProgressAnim)
         {
-            // R√©initialisation
+            // Réinitialisation
             m_ContEndLevel.SetActive(true);
 
             // Lancement de l'anim de fin de level
@@ -442,7 +442,7 @@ public class LevelSelectionv2GUI : GUIScreen
                 {
                     SetGaryOnLevel(m_NextLevel);
 
-                    // On r√©active les boutons
+                    // On réactive les boutons
                     if (m_ProgressAnim)
                     {
                         for (int i = 0; i < m_SpecialButtons.Length; ++i)
@@ -454,7 +454,7 @@ public class LevelSelectionv2GUI : GUIScreen
                     }
                 }
 
-                // on d√©sactive le conteneur de l'anim de fin de level
+                // on désactive le conteneur de l'anim de fin de level
                 m_ContEndLevel.SetActive(false);
 
                 m_CurrentWorld = m_NextWorld;
@@ -467,7 +467,7 @@ public class LevelSelectionv2GUI : GUIScreen
                 break;
 
 
-            // Level d√©bloqu√©, on peut passer au suivant
+            // Level débloqué, on peut passer au suivant
             case "LevelUnlocked":
                 MoveGaryTowardLevel(m_CurrentLevel);
 
@@ -476,7 +476,7 @@ public class LevelSelectionv2GUI : GUIScreen
     }
     
     /* 
-	 * ParamÈtre de l'√©cran: le level auquel il s'affiche √† son lancement, on affiche aussi l'anim de progression apr√®s la r√©ussite d'un level
+	 * Paramétre de l'écran: le level auquel il s'affiche à son lancement, on affiche aussi l'anim de progression après la réussite d'un level
 	 */ 
 	public void SetParameters(int world, int level, bool isInMenuScene, bool progressAnim)
     {
